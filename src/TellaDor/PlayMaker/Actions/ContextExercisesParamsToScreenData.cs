@@ -1,0 +1,28 @@
+using HutongGames.PlayMaker;
+using TellaDor.HUD;
+using TellaDor.Services.ContextServiceSpace;
+using UnityEngine;
+
+namespace TellaDor.PlayMaker.Actions
+{
+    [ActionCategory("Kestrel ContextService")]
+    [Tooltip("Convert exercise parameters stored in context to screendata")]
+    public class ContextExercisesParamsToScreenData : ContextFsmStateAction
+    {
+        public FsmObject ScreenDataContainer;
+
+        /// <summary>
+        /// A new ScriptableObject is created on every entry, and the previous container value is
+        /// not destroyed here. The configuration and parameters are read from the context, not
+        /// copied.
+        /// </summary>
+        public override void ExecuteContextOperation()
+        {
+            HUDExerciseConfirmScreenData tmpExerciseStatics = ScriptableObject.CreateInstance<HUDExerciseConfirmScreenData>();
+            tmpExerciseStatics.ExerciseConfiguration = ContextService.CurrentExerciseConfiguration;
+            tmpExerciseStatics.Params = ContextService.OriginalExerciseParameteres;
+            ScreenDataContainer.Value = tmpExerciseStatics;
+            Finish();
+        }
+    }
+}
