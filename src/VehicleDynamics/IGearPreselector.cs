@@ -1,0 +1,21 @@
+namespace VehicleDynamics
+{
+    public interface IGearPreselector
+    {
+        int PreselectedGear { get; }
+
+        bool HasPreselectedGear { get; }
+
+        void SetBlocked(bool b);
+
+        void ResetPreseletedGear();
+
+        void PreselectNeutral();
+
+        void PreselectGear(int delta);
+
+        int GetGear();
+
+        bool IsGearboxShifting();
+    }
+}

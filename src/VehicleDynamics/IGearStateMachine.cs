@@ -1,0 +1,11 @@
+namespace VehicleDynamics
+{
+    public interface IGearStateMachine
+    {
+        int GetCurrentGear();
+
+        void NextGear(GearboxStateMachine.Event e);
+
+        void Dispose();
+    }
+}

@@ -1,0 +1,9 @@
+namespace VehicleDynamics
+{
+    public interface IGrillDryControl : IVehiclePhysicsReliant
+    {
+        bool GrillsAreDrying();
+
+        void SetDryer(bool dryerEnabled);
+    }
+}
