@@ -41,7 +41,7 @@ namespace VehicleDynamics {
                 keyStatus = newStatus;
                 // keyStatus is already updated before this return, so the state machine and the
                 // bus fall out of step with it while blocked.
-                if (isBlocked) {
+                if (IsBlocked) {
                     return;
                 }
                 ignitionStateMachine.NextState(keyStatus);
@@ -73,10 +73,6 @@ namespace VehicleDynamics {
             get; private set;
         }
 
-        /// <summary>
-        /// Only IsBlocked is updated; the isBlocked field that SetKeyStatus checks is never changed
-        /// by this method.
-        /// </summary>
         public void SetBlocked(object blocker, bool isBlocked) {
             if (isBlocked) {
                 if (!blockersList.Contains(blocker)) {
