@@ -21,7 +21,8 @@ namespace VehicleDynamics
 
         /// <summary>
         /// Adds a plain (non-MonoBehaviour) component, as the scene does before the vehicle starts;
-        /// one added later is wired at once.
+        /// one added later is wired at once. Components are handed the vehicle in the order added,
+        /// so one that calls another at SetVehicle (brakes calling the ignition) comes after it.
         /// </summary>
         public void AddInteriorComponent(object component)
         {
