@@ -51,6 +51,10 @@ namespace VehicleDynamics
             _interiorComponents.InsertRange(0, GetComponents<IComponent>());
             AddIfCreated(Engine.CreateIfEngine(this));
             AddIfCreated(Dumper.CreateIfDumper(this));
+            AddIfCreated(WheelLoader.CreateIfWheelLoader(this));
+            AddIfCreated(Stabilizers.CreateIfVehicleHasStabilizers(this));
+            AddIfCreated(TransferController.CreateIfPickup(this));
+            AddIfCreated(InclinometerController.CreateIfPickup(this));
             _started = true;
             Wire(_interiorComponents);
         }

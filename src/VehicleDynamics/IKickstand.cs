@@ -1,0 +1,9 @@
+namespace VehicleDynamics
+{
+    public interface IKickstand
+    {
+        bool IsMounted { get; }
+
+        void Mount(bool isMounted);
+    }
+}

@@ -1,0 +1,11 @@
+namespace VehicleDynamics
+{
+    public interface IMotorcycleLean
+    {
+        float LeanInput { get; set; }
+
+        float BankAngle { get; }
+
+        float SpeedNorm { get; }
+    }
+}
