@@ -43,10 +43,10 @@ namespace MojoSharp.Parseator
 
         /// <summary>
         /// A script is a sequence of blocks and if statements; XMany fails if an item fails after
-        /// consuming input, instead of silently stopping.
+        /// consuming input, and End fails on what is left unread instead of silently stopping.
         /// </summary>
         public virtual Parser<IEnumerable<Syntax.Syntax>> EntryPoint => Sprache.Parse.XMany(Sprache.Parse.Or<Syntax.Syntax>(this.Block, this.If))
-            .Select(script => script);
+            .Select(script => script).End();
 
         /// <summary>
         /// Alternatives are tried in nesting order: class method, binary, unary, literal, global
@@ -214,8 +214,8 @@ namespace MojoSharp.Parseator
                                                                select name;
 
         /// <summary>
-        /// Reads and sets only match names already in the list; it is filled by AddVariable, never
-        /// by the declaration parsers shown here.
+        /// Reads and sets only match names already in the list; it is filled by AddVariable, which
+        /// a declaration's VariableSyntax calls.
         /// </summary>
         public virtual Parser<string> DeclaredVariableName => Sprache.Parse.Token(Sprache.Parse.Identifier(Sprache.Parse.Letter, Sprache.Parse.LetterOrDigit)).Where(name => this.variables.Contains(name));
 
