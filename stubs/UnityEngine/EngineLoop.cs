@@ -30,6 +30,7 @@ namespace UnityEngine
             Frame = 0;
             Time.time = Time.unscaledTime = Time.timeSinceLevelLoad = Time.fixedTime = 0f;
             Time.frameCount = 0;
+            Application.ResetRequests();
         }
 
         /// <summary>Plays one frame with the given time step (also the fixed step).</summary>
@@ -279,7 +280,7 @@ namespace UnityEngine
         public static void Break() { }
     }
 
-    public static class Application
+    public static partial class Application
     {
         public static bool isPlaying => true;
         public static bool isEditor => false;

@@ -4,7 +4,7 @@ using UnityEngine;
 namespace TellaDor.PlayMaker.Actions
 {
     [ActionCategory("Kestrel ContextService")]
-    [Tooltip("Clear all data from context")]
+    [HutongGames.PlayMaker.Tooltip("Clear all data from context")]
     public class ContextClear : ContextFsmStateAction
     {
         /// <summary>

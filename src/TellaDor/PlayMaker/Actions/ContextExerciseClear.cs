@@ -5,7 +5,7 @@ using UnityEngine;
 namespace TellaDor.PlayMaker.Actions
 {
     [ActionCategory("Kestrel ContextService")]
-    [Tooltip("Clear exercise stored in context")]
+    [HutongGames.PlayMaker.Tooltip("Clear exercise stored in context")]
     public class ContextExerciseClear : ContextFsmStateAction
     {
         [Zenject.Inject]

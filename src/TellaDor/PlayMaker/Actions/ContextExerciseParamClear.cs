@@ -4,7 +4,7 @@ using UnityEngine;
 namespace TellaDor.PlayMaker.Actions
 {
     [ActionCategory("Kestrel ContextService")]
-    [Tooltip("Clear exercise params from context")]
+    [HutongGames.PlayMaker.Tooltip("Clear exercise params from context")]
     public class ContextExerciseParamClear : ContextFsmStateAction
     {
         /// <summary>

@@ -6,7 +6,7 @@ using UnityEngine;
 namespace TellaDor.PlayMaker.Actions
 {
     [ActionCategory("Kestrel ContextService")]
-    [Tooltip("Convert exercise parameters stored in context to screendata")]
+    [HutongGames.PlayMaker.Tooltip("Convert exercise parameters stored in context to screendata")]
     public class ContextExercisesParamsToScreenData : ContextFsmStateAction
     {
         public FsmObject ScreenDataContainer;

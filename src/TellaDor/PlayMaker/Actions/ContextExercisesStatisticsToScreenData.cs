@@ -6,7 +6,7 @@ using UnityEngine;
 namespace TellaDor.PlayMaker.Actions
 {
     [ActionCategory("Kestrel ContextService")]
-    [Tooltip("Convert exercise Statistics stored in context to screendata")]
+    [HutongGames.PlayMaker.Tooltip("Convert exercise Statistics stored in context to screendata")]
     public class ContextExercisesStatisticsToScreenData : ContextFsmStateAction
     {
         public FsmObject ScreenDataContainer;

@@ -1,0 +1,10 @@
+namespace TellaDor.Configuration
+{
+    /// <summary>
+    /// The station's settings, read by key.
+    /// </summary>
+    public interface IConfiguration
+    {
+        string GetStrValue(string key);
+    }
+}

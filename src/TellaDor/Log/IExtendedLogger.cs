@@ -1,0 +1,7 @@
+namespace TellaDor.Log
+{
+    public interface IExtendedLogger
+    {
+        void Log(string message);
+    }
+}
