@@ -206,13 +206,13 @@ namespace TellaDor.HUD
 
             if (_descFailures.hydraulicTempRed != null) { SetActive(_descFailures.hydraulicTempRed, _isHighHydraulicOilTemperatureFailure ); }
 
-            // With a failure and no flasher running, flashing starts. Otherwise the caution light
-            // is set to state, which is false after the lamp test.
+            // With a failure and no flasher running, flashing starts. With no failure the flasher
+            // stops and the caution light is set to state, which is false after the lamp test.
             if (IsAnyFailure() && !_Caution)
             {
                 StartCoroutine(nameof(Caution));
             }
-            else
+            else if (!IsAnyFailure())
             {
                 _Caution = false;
                 if (_descFailures.caution != null)
