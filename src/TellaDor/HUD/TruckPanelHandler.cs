@@ -27,7 +27,10 @@ namespace TellaDor.HUD
         {
             databus = screen.DataBus;
             InitDict();
-            SubscribeToBus();
+            if (isActiveAndEnabled)
+            {
+                SubscribeToBus();
+            }
             SetInitialValues();
         }
 
@@ -89,7 +92,7 @@ namespace TellaDor.HUD
         }
 
         /// <summary>
-        /// A disabled handler stops reading the bus until it is enabled again.
+        /// A handler reads the bus only while it is enabled.
         /// </summary>
         private void OnEnable()
         {
