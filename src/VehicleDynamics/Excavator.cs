@@ -1,4 +1,3 @@
-using Dreamteck.Splines;
 using UnityEngine;
 using VehiclePhysics;
 using VehiclePhysics.Specialized;

@@ -7,7 +7,7 @@ namespace VehicleDynamics
 /// <summary>
 /// Wrapper for the VPP's ExcavatorLoaderControl component.
 /// </summary>
-public class ExcavatorBackhoe : Excavator, IExcavatorBackhoe
+public class ExcavatorBackhoe : Excavator, IExcavatorBackhoe, IVehicleReliant
 {
     ExcavatorBackhoeSettings settings;
 

@@ -5,7 +5,7 @@ namespace VehicleDynamics
 /// <summary>
 /// Handles all ignition failure behaviours
 /// </summary>
-public class ExcavatorIgnitionFailure : IExcavatorIgnitionFailure
+public class ExcavatorIgnitionFailure : IExcavatorIgnitionFailure, IVehicleReliant
 {
     // Causes of failure
     public enum Cause

@@ -7,7 +7,7 @@ namespace VehicleDynamics
 /// <summary>
 /// Wrapper for the VPP's ExcavatorLoaderControl component.
 /// </summary>
-public class ExcavatorLoader : Excavator, IExcavatorLoader
+public class ExcavatorLoader : Excavator, IExcavatorLoader, IVehicleReliant
 {
     ExcavatorLoaderSettings settings;
     ITracks tracks;

@@ -6,7 +6,7 @@ namespace VehicleDynamics
 /// <summary>
 /// Sets swing rate priority value based on the boom and arm inputs.
 /// </summary>
-public class ExcavatorPriorityModes : IExcavatorPriorityModes
+public class ExcavatorPriorityModes : IExcavatorPriorityModes, IVehicleReliant
 {
     public enum Mode
     {

@@ -1,0 +1,7 @@
+namespace VehicleDynamics
+{
+    public interface IHydraulicsPrelubrication : IComponent
+    {
+        bool IsPrelubricating { get; }
+    }
+}
