@@ -352,6 +352,10 @@ namespace TellaDor.Services.DeformableTerrains
             foreach (int index in data.modifiedSamples)
             {
                 int compressedVertexIndex = MergeVertexIndexAndTerrainId(index, data.id);
+                if (compressedVertexIndex < 0)
+                {
+                    continue;
+                }
                 modifiedVertices.Add(compressedVertexIndex);
             }
             MathUtils.RemoveDuplicatesAndSortList(modifiedVertices);
@@ -501,7 +505,8 @@ namespace TellaDor.Services.DeformableTerrains
         }
         /// <summary>
         /// Encodes the vertex into the decimal place value above the terrain id. For example,
-        /// vertex 57 on terrain 3 becomes 573. Ids of 10 or more return -1.
+        /// vertex 57 on terrain 3 becomes 573. Ids of 10 or more return -1, and their vertices are
+        /// not shared.
         /// </summary>
         private int MergeVertexIndexAndTerrainId(int vertexIndex, int terrainId)
         {

@@ -1,0 +1,165 @@
+using System;
+using System.IO;
+using DeformableTerrainSystem;
+using Obi;
+using TellaDor;
+using TellaDor.Configuration;
+using TellaDor.Services;
+using TellaDor.Services.ContextServiceSpace;
+using TellaDor.Services.DeformableTerrains;
+using TellaDor.Services.Network;
+using TellaDor.SimulatorModes;
+using UnityEngine;
+using VehicleDynamics;
+using Zenject;
+
+namespace Example.Scenes
+{
+    /// <summary>
+    /// The simulation and the instructor stations in one process, each from its own settings file, with
+    /// its own terrain (8 x 8 m, 33 x 33 samples, ground 1 m high), services bound by its container and
+    /// started by its orchestrator. The simulation station's dozer cuts a trench along z; the instructor
+    /// joins after 1 s. It prints a trench sample's height on both sides, the particles on the
+    /// simulation side and those the instructor received. The one engine runs both stations, so the
+    /// instructor's manager start reports a second manager in the scene.
+    /// </summary>
+    public static class StationsScene
+    {
+        public class Station
+        {
+            public GameObject Root;
+            public DeformableTerrainService Service;
+            public DeformableTerrain Terrain;
+            public Manager Manager;
+            public ObiSolver Solver;
+            public Orchestrator Orchestrator;
+            public ParticleDataRenderer Renderer;
+            public BoxCollider Blade;
+        }
+
+        public static int Run(string[] args)
+        {
+            const float dt = 0.02f;
+            EngineLoop.Reset();
+            string folder = Path.Combine(AppContext.BaseDirectory, "Scenes");
+            // The instructor station is made first and joins later: while inactive it is not seen.
+            Station instructor = Build(Path.Combine(folder, "stations-instructor.ini"), new Vector3(100, 0, 0), 1);
+            instructor.Root.SetActive(false);
+            Station simulation = Build(Path.Combine(folder, "stations-simulation.ini"), Vector3.zero, 1);
+
+            Console.WriteLine("time   trench height simulation / instructor   particles simulation / received");
+            for (int frame = 1; frame <= 150; frame++)
+            {
+                if (frame == 50)
+                {
+                    Console.WriteLine("-- instructor station joins");
+                    instructor.Root.SetActive(true);
+                }
+                Transform blade = simulation.Blade.transform.parent;
+                if (blade.position.z < 6f)
+                {
+                    blade.position += new Vector3(0, 0, 1f) * dt;
+                }
+
+                EngineLoop.Step(dt);
+                simulation.Solver.Step(dt);
+                instructor.Solver.Step(dt);
+
+                if (frame % 25 == 0)
+                {
+                    int received = instructor.Renderer != null && instructor.Renderer.Compressor != null ? instructor.Renderer.Compressor.ProcessedCount : 0;
+                    Console.WriteLine($"{Time.time,4:F2}   {simulation.Terrain.GetHeight(8, 8, false),10:F3} m / {instructor.Terrain.GetHeight(8, 8, false):F3} m   {simulation.Manager.GetNActiveParticles(),12} / {received}");
+                }
+            }
+            Console.WriteLine("instructor erosion: " + instructor.Terrain.enableErosion);
+            return 0;
+        }
+
+        /// <summary>
+        /// Builds a station as its scene holds it: services, terrain manager, particle renderer,
+        /// terrains with their wrappers and, on the simulation station, the dozer; then the
+        /// container fills every object's injections, as the host's scene context does.
+        /// </summary>
+        public static Station Build(string settings, Vector3 origin, int terrains)
+        {
+            var container = new DiContainer();
+            container.Bind<IConfiguration>().FromInstance(new FileConfiguration(settings));
+            container.Bind<ISimulatorModes>().To<ConfiguredSimulatorModes>();
+            container.Bind<IContextService>().To<ContextService>();
+            bool simulation = container.Resolve<ISimulatorModes>().IsSimulationMode();
+
+            var station = new Station { Root = new GameObject(simulation ? "Simulation station" : "Instructor station") };
+            GameObject services = Child(station.Root, "Services", origin);
+            var net = services.AddComponent<NetworkMessageService>();
+            station.Service = services.AddComponent<DeformableTerrainService>();
+            services.AddComponent<SceneryCargoManager>();
+            var vehicles = services.AddComponent<VehicleService>();
+            station.Orchestrator = services.AddComponent<Orchestrator>();
+            container.Bind<INetworkMessageService>().FromInstance(net);
+            container.Bind<IDeformableTerrainsOperationsService>().FromInstance(station.Service);
+            container.Bind<IVehicleService>().FromInstance(vehicles);
+            container.Bind<IOrchestrator>().FromInstance(station.Orchestrator);
+
+            GameObject managerObject = Child(station.Root, "Deformable Terrains", origin);
+            station.Manager = managerObject.AddComponent<Manager>();
+            station.Solver = managerObject.GetComponent<ObiSolver>();
+            station.Solver.maxParticles = 2000;
+            managerObject.GetComponent<ObiEmitter>().EmitterMaterial = ScriptableObject.CreateInstance<ObiEmitterMaterial>();
+            station.Renderer = Child(station.Root, "Received particles", origin).AddComponent<ParticleDataRenderer>();
+
+            for (int i = 0; i < terrains; i++)
+            {
+                var data = new TerrainData { heightmapResolution = 33, size = new Vector3(8, 4, 8) };
+                var heights = new float[33, 33];
+                for (int z = 0; z < 33; z++)
+                    for (int x = 0; x < 33; x++)
+                        heights[z, x] = 0.25f;
+                data.SetHeights(0, 0, heights);
+                GameObject ground = Child(station.Root, "Ground " + i, origin + new Vector3(10 * i, 0, 0));
+                var terrain = ground.AddComponent<DeformableTerrain>();
+                ground.GetComponent<Terrain>().terrainData = data;
+                ground.GetComponent<TerrainCollider>().terrainData = data;
+                ground.AddComponent<DeformableTerrainWrapper>();
+                station.Terrain = station.Terrain ?? terrain;
+            }
+
+            if (simulation)
+            {
+                GameObject dozer = Child(station.Root, "Dozer", origin + new Vector3(2f, 0.75f, 0.5f));
+                dozer.AddComponent<VehiclePhysics.VehicleBase>();
+                vehicles.mainVehicle = dozer.AddComponent<Vehicle>();
+                var cab = Child(dozer, "Cab", origin + new Vector3(2f, 3f, 0f)).AddComponent<BoxCollider>();
+                var ripper = Child(dozer, "Ripper", origin + new Vector3(2f, 3f, -1.5f)).AddComponent<BoxCollider>();
+                ripper.enabled = false;
+                dozer.AddComponent<VPPIntegration>().layerChanger = new LayerChanger
+                {
+                    otherLayers = new[] { new ColliderLayer { colliders = new Collider[] { cab, ripper } } }
+                };
+
+                GameObject blade = Child(dozer, "Blade", dozer.transform.position);
+                station.Blade = blade.AddComponent<BoxCollider>();
+                station.Blade.size = new Vector3(1f, 0.5f, 0.1f);
+                station.Blade.isTrigger = true;
+                blade.AddComponent<Rigidbody>().isKinematic = true;
+                var modifier = blade.AddComponent<TerrainModifier>();
+                modifier.ModifierType = TerrainModifier.Type.BLADE;
+                modifier.cutAxis = TerrainModifier.Axis.Z;
+                blade.AddComponent<TerrainModifierWrapper>();
+            }
+
+            foreach (MonoBehaviour behaviour in station.Root.GetComponentsInChildren<MonoBehaviour>(true))
+            {
+                container.Inject(behaviour);
+            }
+            return station;
+        }
+
+        private static GameObject Child(GameObject parent, string name, Vector3 position)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform);
+            child.transform.position = position;
+            return child;
+        }
+    }
+}
