@@ -259,6 +259,37 @@ namespace Tests
             Assert.Equal(0.9f, Height(_instructor, 9, 1, 2), 5);
         }
 
+        [Fact]
+        public void Compressor_KeepsRotationAndSize_StartsACorrectorForFarParticles_AndDropsOlderFrames()
+        {
+            EngineLoop.Reset();
+            var sender = new TransformDataCompressor(30f, 8, 10f, 0.2f);
+            var receiver = new TransformDataCompressor(30f, 8, 10f, 0.2f);
+            var raw = new[]
+            {
+                new TransformDataCompressor.RawTransformData { Id = 3, position = new Vector3(100.123f, -5.5f, 42.01f), rotation = Quaternion.Euler(10f, 250f, -35f), scale = 0.13f },
+                new TransformDataCompressor.RawTransformData { Id = 7, position = new Vector3(129.9f, 20f, 12.5f), rotation = Quaternion.Euler(-80f, 5f, 170f), scale = 0.2f },
+                new TransformDataCompressor.RawTransformData { Id = 9, position = new Vector3(-300f, 0f, 0f), rotation = Quaternion.identity, scale = 0.05f },
+            };
+            EngineLoop.Run(1.23f, 0.01f);
+            sender.GetCompressedData(raw, out var packed, out var correctors, out float time);
+            receiver.ProcessTransformsData(packed, correctors, time);
+
+            Assert.Equal(2, correctors.Length);
+            Assert.Equal(1.2f, time, 3);
+            for (int i = 0; i < raw.Length; i++)
+            {
+                Assert.Equal(raw[i].Id, receiver.ProcessedData[i].Id);
+                Assert.True((receiver.ProcessedData[i].position - raw[i].position).magnitude < 30f / short.MaxValue);
+                Assert.True(Quaternion.Angle(receiver.ProcessedData[i].rotation, raw[i].rotation) < 0.5f);
+                Assert.Equal(raw[i].scale, receiver.ProcessedData[i].scale, 3);
+            }
+
+            sender.GetCompressedData(new TransformDataCompressor.RawTransformData[0], out packed, out correctors, out _);
+            receiver.ProcessTransformsData(packed, correctors, time - 0.1f);
+            Assert.Equal(3, receiver.ProcessedCount);
+        }
+
         private void AssertSameHeights(int terrain)
         {
             for (int z = 0; z < 33; z++)
