@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using AssetPackage;
-
 namespace TellaDor.Services.DeformableTerrains
 {
 public class Compactor

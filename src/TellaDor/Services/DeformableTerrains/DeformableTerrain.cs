@@ -748,7 +748,8 @@ namespace TellaDor.Services.DeformableTerrains
         heightOffset = heightOffset / (_maxSizeY);
       }
 
-      float finalHeight = _targetHeights[sampleX, sampleZ] + heightOffset;
+      float previousTarget = _targetHeights[sampleX, sampleZ];
+      float finalHeight = previousTarget + heightOffset;
       finalHeight = Mathf.Clamp(finalHeight, 0, 1);
       _targetHeights[sampleX, sampleZ] = finalHeight;
 
@@ -761,9 +762,8 @@ namespace TellaDor.Services.DeformableTerrains
       {
         SetSampleStatus(sampleX, sampleZ, SampleStatus.Interpolating, true);
       }
-      // Returns the remaining gap between the new target and the current height, not the offset
-      // that was applied.
-      return finalHeight - currentHeight;
+      // Returns the offset that was applied to the target, after clamping.
+      return finalHeight - previousTarget;
     }
 
     /// <summary>
@@ -773,8 +773,7 @@ namespace TellaDor.Services.DeformableTerrains
     /// <param name="z">Sample index z</param>
     public void ResetTargetHeight(int x, int z)
     {
-      // The target is set equal to the current height, so SetTargetHeight clears the flag. The
-      // extra clear below only matters because clearing uses XOR.
+      // The target is set equal to the current height, so SetTargetHeight clears the flag.
       SetTargetHeight(x, z, GetHeight(x, z));
       SetSampleStatus(x, z, SampleStatus.Interpolating, false);
     }
@@ -798,7 +797,7 @@ namespace TellaDor.Services.DeformableTerrains
     /// <param name="z">z index</param>
     /// <param name="flag">The flag to set</param>
     /// <param name="newStatus">The new flag value</param>
-    public void SetSampleStatus(int x, int z, SampleStatus flag, bool newStatus)
+    public void SetSampleStatus(int x, int z, SampleStatus flag, bool newStatus = true)
     {
       if (x < 0 || z < 0 || x >= _numSamplesX || z >= _numSamplesZ)
       {
@@ -838,7 +837,7 @@ namespace TellaDor.Services.DeformableTerrains
       else
       {
         //Substract flag
-        _sampleData[x, z] ^= flag;
+        _sampleData[x, z] &= ~flag;
         // Clearing Modified, UnderModifier or Interpolating always queues the sample for an
         // erosion check, because each means its height may have changed or a tool has left it.
         // Clearing NeedsErosionCheck queues nothing, so the recursion ends after one level.

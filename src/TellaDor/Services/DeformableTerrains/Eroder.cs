@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using AssetPackage;
-
 namespace TellaDor.Services.DeformableTerrains
 {
 public class Eroder
@@ -132,7 +130,7 @@ public class Eroder
     }
 
     // The slope uses SampleSizeX as the run for every neighbour, diagonals included.
-    float slope = Mathf.Rad2Deg * Mathf.Atan(heightDifference / _terrain.SampleSizeX);
+    float slope = Mathf.Rad2Deg * Mathf.Atan(heightDifference * _terrain.MaxSizeY / _terrain.SampleSizeX);
 
     if (slope <= _slopeThreshold)
     {

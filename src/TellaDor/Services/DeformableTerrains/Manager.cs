@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AssetPackage;
 using Obi;
 using UnityEngine;
 
@@ -710,7 +709,7 @@ public class Manager : MonoBehaviour
 
   void OnTerrainCut(DeformableTerrain terrain, int x, int z, float distance)
   {
-    terrain.Cut(_pendingParticlesData, x, z, distance);
+    terrain.Cut(_pendingParticlesData, x, z, distance, false);
   }
 
   public void UnregisterTerrainModifier(TerrainModifier modifier)

@@ -1,9 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using Obi;
-using TMPro;
-using Unity.Collections.LowLevel.Unsafe;
-using Unity.Mathematics;
 
 namespace TellaDor.Services.DeformableTerrains
 {

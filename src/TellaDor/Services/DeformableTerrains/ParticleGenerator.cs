@@ -76,7 +76,7 @@ namespace TellaDor.Services.DeformableTerrains
                     nParticles = _obiEmitter.NumParticles - _obiEmitter.ActiveParticles;
                 }
 
-                var centerPos = _terrain.GetPositionFromSample(sampleX, sampleZ);
+                var centerPos = _terrain.GetPositionFromSample(sampleX, sampleZ, true, true);
 
                 // Start position of the particles
                 Vector3 particlePosition = new Vector3(centerPos.x, centerPos.y, centerPos.z);

@@ -162,12 +162,12 @@ namespace TellaDor.Services.DeformableTerrains
             var bounds = colliderComp.bounds;
             var minBound = bounds.min;
             var maxBound = bounds.max;
-            // Bounds are turned into sample indices clamped to 0..NumSamples. The loops below
-            // include the upper index, so this index can equal NumSamples.
-            int xMin = (int)Mathf.Max(Mathf.Min(minBound.x/terrain.SampleSizeX, terrain.NumSamplesX), 0);
-            int xMax = (int)Mathf.Max(Mathf.Min(maxBound.x/terrain.SampleSizeX, terrain.NumSamplesX), 0);
-            int zMin = (int)Mathf.Max(Mathf.Min(minBound.z/terrain.SampleSizeZ, terrain.NumSamplesZ), 0);
-            int zMax = (int)Mathf.Max(Mathf.Min(maxBound.z/terrain.SampleSizeZ, terrain.NumSamplesZ), 0);
+            // Bounds are turned into sample indices clamped to 0..NumSamples - 1; the loops below
+            // include the upper index.
+            int xMin = (int)Mathf.Max(Mathf.Min(minBound.x/terrain.SampleSizeX, terrain.NumSamplesX - 1), 0);
+            int xMax = (int)Mathf.Max(Mathf.Min(maxBound.x/terrain.SampleSizeX, terrain.NumSamplesX - 1), 0);
+            int zMin = (int)Mathf.Max(Mathf.Min(minBound.z/terrain.SampleSizeZ, terrain.NumSamplesZ - 1), 0);
+            int zMax = (int)Mathf.Max(Mathf.Min(maxBound.z/terrain.SampleSizeZ, terrain.NumSamplesZ - 1), 0);
             
             Ray ray = new Ray(Vector3.zero, Vector3.up);
             
@@ -181,7 +181,7 @@ namespace TellaDor.Services.DeformableTerrains
             {
                 for (int z = zMin; z <= zMax; z++)
                 {
-                    var samplePosition = terrain.GetPositionFromSample(x, z);
+                    var samplePosition = terrain.GetPositionFromSample(x, z, true, true);
                     ray.origin = new Vector3(samplePosition.x, terrainHeight , samplePosition.z) ;
                     // Distance from the terrain base up to just under the sample's surface.
                     var distanceToCheck = samplePosition.y - terrainHeight - 0.01f;
