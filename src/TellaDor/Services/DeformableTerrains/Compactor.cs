@@ -166,7 +166,7 @@ public class Compactor
 
     // The new void volume is the old void volume minus the volume pressed out. The solid volume
     // stays the same, so the ratio falls toward 0.
-    float newSampleVolume = compaction * baseVolume - _terrain.GetSampleVolume(sampleX, sampleZ, height);
+    float newSampleVolume = compaction * baseVolume - _terrain.GetSampleVolume(sampleX, sampleZ, height * _terrain.MaxSizeY);
     if (newSampleVolume <= 0)
     {
       _compactionRatio[sampleX, sampleZ] = 0f;
