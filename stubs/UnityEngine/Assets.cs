@@ -34,7 +34,6 @@ namespace UnityEngine
         private static readonly System.Random Generator = new System.Random(0);
         public static float value => (float)Generator.NextDouble();
         public static float Range(float min, float max) => min + (max - min) * value;
-        public static int Range(int min, int max) => max <= min ? min : Generator.Next(min, max);
         /// <summary>A uniformly distributed rotation.</summary>
         public static Quaternion rotation
         {

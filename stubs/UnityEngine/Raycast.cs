@@ -8,17 +8,15 @@ namespace UnityEngine
     public struct Ray
     {
         public Vector3 origin;
-        private Vector3 _direction;
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; _direction = direction.normalized; }
-        public Vector3 direction { get => _direction; set => _direction = value.normalized; }
-        public Vector3 GetPoint(float distance) => origin + _direction * distance;
+        public Vector3 direction { get; private set; }
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
+        public Vector3 GetPoint(float distance) => origin + direction * distance;
     }
 
     public struct RaycastHit
     {
         public Vector3 point;
         public float distance;
-        public Collider collider;
     }
 
     public struct LayerMask
@@ -80,7 +78,7 @@ namespace UnityEngine
                 tMax = Mathf.Min(tMax, Mathf.Max(t1, t2));
             }
             if (tMin > tMax || tMin < 0f || tMin > maxDistance) return false;
-            hitInfo = new RaycastHit { distance = tMin, point = ray.GetPoint(tMin), collider = this };
+            hitInfo = new RaycastHit { distance = tMin, point = ray.GetPoint(tMin) };
             return true;
         }
     }

@@ -109,7 +109,7 @@ namespace UnityEngine
                         SurfaceHeight(m.x, m.z, out float hm);
                         if (m.y - hm >= 0f) lo = mid; else hi = mid;
                     }
-                    hitInfo = new RaycastHit { distance = lo, point = ray.GetPoint(lo), collider = this };
+                    hitInfo = new RaycastHit { distance = lo, point = ray.GetPoint(lo) };
                     return true;
                 }
                 previous = above;
