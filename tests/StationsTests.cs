@@ -139,10 +139,11 @@ namespace Tests
         /// <summary>Plays frames; the dozer drives along z at the given speed while it is short of z = 6 m.</summary>
         private void Play(float seconds, float speed = 0f)
         {
+            Rigidbody blade = _sim.Blade.GetComponent<Rigidbody>();
             for (float t = 0f; t < seconds - Dt * 0.5f; t += Dt)
             {
-                if (_sim.Dozer.position.z < 6f)
-                    _sim.Dozer.position += new Vector3(0, 0, speed * Dt);
+                blade.velocity = new Vector3(0, 0, _sim.Dozer.position.z < 6f ? speed : 0f);
+                _sim.Dozer.position += blade.velocity * Dt;
                 EngineLoop.Step(Dt);
                 _sim.Solver.Step(Dt);
                 _instructor.Solver.Step(Dt);
@@ -190,8 +191,7 @@ namespace Tests
             AssertSameHeights(0);
             Assert.False(_instructor.Terrains[0].enableErosion);
 
-            Play(0.6f);
-            Play(2f, 1f);
+            Play(2.6f, 1f);
             Assert.True(Height(_instructor, 0, 8, 12) < 0.24f, "the later cut reached the instructor");
             AssertSameHeights(0);
         }

@@ -47,19 +47,17 @@ namespace Example.Scenes
             instructor.Root.SetActive(false);
             Station simulation = Build(Path.Combine(folder, "stations-simulation.ini"), Vector3.zero, 1);
 
-            Console.WriteLine("time   trench height simulation / instructor   particles simulation / received");
-            for (int frame = 1; frame <= 150; frame++)
+            Console.WriteLine("time   lowest ground simulation / instructor   samples apart   particles simulation / received");
+            for (int frame = 1; frame <= 300; frame++)
             {
                 if (frame == 50)
                 {
                     Console.WriteLine("-- instructor station joins");
                     instructor.Root.SetActive(true);
                 }
-                Transform blade = simulation.Blade.transform.parent;
-                if (blade.position.z < 6f)
-                {
-                    blade.position += new Vector3(0, 0, 1f) * dt;
-                }
+                Rigidbody blade = simulation.Blade.GetComponent<Rigidbody>();
+                blade.velocity = new Vector3(0, 0, simulation.Blade.transform.position.z < 6f ? 1f : 0f);
+                simulation.Blade.transform.parent.position += blade.velocity * dt;
 
                 EngineLoop.Step(dt);
                 simulation.Solver.Step(dt);
@@ -67,12 +65,33 @@ namespace Example.Scenes
 
                 if (frame % 25 == 0)
                 {
-                    int received = instructor.Renderer != null && instructor.Renderer.Compressor != null ? instructor.Renderer.Compressor.ProcessedCount : 0;
-                    Console.WriteLine($"{Time.time,4:F2}   {simulation.Terrain.GetHeight(8, 8, false),10:F3} m / {instructor.Terrain.GetHeight(8, 8, false):F3} m   {simulation.Manager.GetNActiveParticles(),12} / {received}");
+                    bool joined = frame >= 50;
+                    string instructorLowest = joined ? $"{Lowest(instructor.Terrain):F3} m" : "   -   ";
+                    string apart = joined ? Apart(simulation.Terrain, instructor.Terrain).ToString() : "-";
+                    Console.WriteLine($"{Time.time,4:F2}   {Lowest(simulation.Terrain),14:F3} m / {instructorLowest}   {apart,13}   {simulation.Manager.GetNActiveParticles(),10} / {(joined ? instructor.Renderer.Compressor.ProcessedCount : 0)}");
                 }
             }
             Console.WriteLine("instructor erosion: " + instructor.Terrain.enableErosion);
             return 0;
+        }
+
+        private static float Lowest(DeformableTerrain terrain)
+        {
+            float lowest = float.MaxValue;
+            for (int z = 0; z < 33; z++)
+                for (int x = 0; x < 33; x++)
+                    lowest = Mathf.Min(lowest, terrain.GetHeight(x, z, false));
+            return lowest;
+        }
+
+        /// <summary>Samples whose heights differ by more than the thousandth the network carries.</summary>
+        private static int Apart(DeformableTerrain a, DeformableTerrain b)
+        {
+            int apart = 0;
+            for (int z = 0; z < 33; z++)
+                for (int x = 0; x < 33; x++)
+                    apart += Mathf.Abs(a.GetHeight(x, z) - b.GetHeight(x, z)) > 0.001f ? 1 : 0;
+            return apart;
         }
 
         /// <summary>

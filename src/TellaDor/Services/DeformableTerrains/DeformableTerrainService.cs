@@ -294,7 +294,7 @@ namespace TellaDor.Services.DeformableTerrains
         /// <summary>
         /// The full accumulated history (backUpVertices) goes only to the requesting connection.
         /// Incremental tile updates are held back for 0.5 s afterwards so they don't arrive before
-        /// it.
+        /// it; the changes of those 0.5 s then go out folded into the history.
         /// </summary>
         private IEnumerator SendMeshesStatus(UnityEngine.Networking.NetworkMessage netmsg)
         {
@@ -312,6 +312,7 @@ namespace TellaDor.Services.DeformableTerrains
         private void InitialStatusSent()
         {
             _initialStatusSent = true;
+            netService.ClientSendMessageToServer(NetMessageType.DEFORMABLEMESH_TILEMODIFIED, new DeformableTerrainStatusNetMessage { Data = GetDeformableTerrainStatus(true) });
         }
         /// <summary>
         /// Vertices must be added to the pending list before either notification. Both
@@ -352,10 +353,6 @@ namespace TellaDor.Services.DeformableTerrains
             foreach (int index in data.modifiedSamples)
             {
                 int compressedVertexIndex = MergeVertexIndexAndTerrainId(index, data.id);
-                if (compressedVertexIndex < 0)
-                {
-                    continue;
-                }
                 modifiedVertices.Add(compressedVertexIndex);
             }
             MathUtils.RemoveDuplicatesAndSortList(modifiedVertices);
@@ -505,8 +502,7 @@ namespace TellaDor.Services.DeformableTerrains
         }
         /// <summary>
         /// Encodes the vertex into the decimal place value above the terrain id. For example,
-        /// vertex 57 on terrain 3 becomes 573. Ids of 10 or more return -1, and their vertices are
-        /// not shared.
+        /// vertex 57 on terrain 3 becomes 573. Ids of 10 or more return -1.
         /// </summary>
         private int MergeVertexIndexAndTerrainId(int vertexIndex, int terrainId)
         {
