@@ -60,6 +60,7 @@ namespace Tests
             File.WriteAllText(settings, "SimulatorMode=" + mode + "\n");
             var container = new DiContainer();
             container.Bind<IConfiguration>().FromInstance(new FileConfiguration(settings));
+            File.Delete(settings);
             container.Bind<ISimulatorModes>().To<ConfiguredSimulatorModes>();
             container.Bind<IContextService>().To<ContextService>();
 

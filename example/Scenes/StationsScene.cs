@@ -19,9 +19,10 @@ namespace Example.Scenes
     /// The simulation and the instructor stations in one process, each from its own settings file, with
     /// its own terrain (8 x 8 m, 33 x 33 samples, ground 1 m high), services bound by its container and
     /// started by its orchestrator. The simulation station's dozer cuts a trench along z; the instructor
-    /// joins after 1 s. It prints a trench sample's height on both sides, the particles on the
-    /// simulation side and those the instructor received. The one engine runs both stations, so the
-    /// instructor's manager start reports a second manager in the scene.
+    /// joins after 1 s. It prints the lowest ground on both sides, the samples whose heights differ by
+    /// more than the thousandth the network carries, the particles on the simulation side and those the
+    /// instructor received. The one engine runs both stations, so the instructor's manager start
+    /// reports a second manager in the scene.
     /// </summary>
     public static class StationsScene
     {

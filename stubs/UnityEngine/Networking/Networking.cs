@@ -17,7 +17,6 @@ namespace UnityEngine.Networking
 
     public class NetworkMessage
     {
-        public short msgType;
         public NetworkConnection conn;
         internal MessageBase Content;
 
@@ -38,7 +37,7 @@ namespace UnityEngine.Networking
                 Debug.LogError("Unknown message ID " + msgType + " connId:" + RemoteEnd.connectionId);
                 return false;
             }
-            handler(new NetworkMessage { msgType = msgType, conn = RemoteEnd, Content = (MessageBase)Wire.Copy(msg) });
+            handler(new NetworkMessage { conn = RemoteEnd, Content = (MessageBase)Wire.Copy(msg) });
             return true;
         }
     }
@@ -49,7 +48,6 @@ namespace UnityEngine.Networking
         private static readonly List<NetworkConnection> Connections = new List<NetworkConnection>();
         private static int _port = -1;
 
-        public static bool active => _port >= 0;
         public static List<NetworkConnection> connections => Connections;
 
         /// <summary>Starts the server anew on the port: earlier connections and handlers are dropped.</summary>

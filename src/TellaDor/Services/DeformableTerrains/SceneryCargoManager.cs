@@ -15,21 +15,22 @@ namespace TellaDor.Services.DeformableTerrains
     /// </summary>
     public class SceneryCargoManager : MonoBehaviour, ISceneryCargoManager
     {
-        public IDeformableTerrainsOperationsService Service { get; private set; }
-        public INetworkMessageService NetService { get; private set; }
+        private IDeformableTerrainsOperationsService _service;
+        private INetworkMessageService _netService;
+
         public bool IsServer { get; private set; }
 
         public void InitializedByService(IDeformableTerrainsOperationsService service, INetworkMessageService netService, bool isServer)
         {
-            Service = service;
-            NetService = netService;
+            _service = service;
+            _netService = netService;
             IsServer = isServer;
         }
 
         public void Dispose()
         {
-            Service = null;
-            NetService = null;
+            _service = null;
+            _netService = null;
         }
     }
 }
