@@ -205,12 +205,12 @@ namespace Tests
             Join();
             var times = new List<float>();
             float worst = 0f;
-            int received = 0;
+            bool allReceived = true;
             _instructor.Net.RegisterClientMessageHandler<ParticlesDataNetMessage>(NetMessageType.PARTICLES_DATA_RESPONSE, m =>
             {
                 times.Add(Time.time);
                 TransformDataCompressor c = _instructor.Renderer.Compressor;
-                received = c.ProcessedCount;
+                allReceived &= c.ProcessedCount > 0 && c.ProcessedCount == _sim.Manager.GetNActiveParticles();
                 for (int i = 0; i < c.ProcessedCount; i++)
                     worst = Mathf.Max(worst, (c.ProcessedData[i].position - _sim.Manager.GetParticlePosition(c.ProcessedData[i].Id)).magnitude);
             });
@@ -218,7 +218,7 @@ namespace Tests
 
             Assert.Equal(10, times.Count);
             Assert.All(times.Skip(1).Zip(times, (b, a) => b - a), d => Assert.Equal(0.1f, d, 3));
-            Assert.True(received > 0 && received == _sim.Manager.GetNActiveParticles());
+            Assert.True(allReceived, "each message carries every active particle");
             Assert.True(worst < 30f / short.MaxValue, "position error " + worst);
         }
 
