@@ -29,11 +29,9 @@ namespace Example.Scenes
         public class Station
         {
             public GameObject Root;
-            public DeformableTerrainService Service;
             public DeformableTerrain Terrain;
             public Manager Manager;
             public ObiSolver Solver;
-            public Orchestrator Orchestrator;
             public ParticleDataRenderer Renderer;
             public BoxCollider Blade;
         }
@@ -44,9 +42,9 @@ namespace Example.Scenes
             EngineLoop.Reset();
             string folder = Path.Combine(AppContext.BaseDirectory, "Scenes");
             // The instructor station is made first and joins later: while inactive it is not seen.
-            Station instructor = Build(Path.Combine(folder, "stations-instructor.ini"), new Vector3(100, 0, 0), 1);
+            Station instructor = Build(Path.Combine(folder, "stations-instructor.ini"), new Vector3(100, 0, 0));
             instructor.Root.SetActive(false);
-            Station simulation = Build(Path.Combine(folder, "stations-simulation.ini"), Vector3.zero, 1);
+            Station simulation = Build(Path.Combine(folder, "stations-simulation.ini"), Vector3.zero);
 
             Console.WriteLine("time   lowest ground simulation / instructor   samples apart   particles simulation / received");
             for (int frame = 1; frame <= 300; frame++)
@@ -97,10 +95,10 @@ namespace Example.Scenes
 
         /// <summary>
         /// Builds a station as its scene holds it: services, terrain manager, particle renderer,
-        /// terrains with their wrappers and, on the simulation station, the dozer; then the
+        /// the terrain with its wrapper and, on the simulation station, the dozer; then the
         /// container fills every object's injections, as the host's scene context does.
         /// </summary>
-        public static Station Build(string settings, Vector3 origin, int terrains)
+        public static Station Build(string settings, Vector3 origin)
         {
             var container = new DiContainer();
             container.Bind<IConfiguration>().FromInstance(new FileConfiguration(settings));
@@ -111,14 +109,14 @@ namespace Example.Scenes
             var station = new Station { Root = new GameObject(simulation ? "Simulation station" : "Instructor station") };
             GameObject services = Child(station.Root, "Services", origin);
             var net = services.AddComponent<NetworkMessageService>();
-            station.Service = services.AddComponent<DeformableTerrainService>();
+            var service = services.AddComponent<DeformableTerrainService>();
             services.AddComponent<SceneryCargoManager>();
             var vehicles = services.AddComponent<VehicleService>();
-            station.Orchestrator = services.AddComponent<Orchestrator>();
+            var orchestrator = services.AddComponent<Orchestrator>();
             container.Bind<INetworkMessageService>().FromInstance(net);
-            container.Bind<IDeformableTerrainsOperationsService>().FromInstance(station.Service);
+            container.Bind<IDeformableTerrainsOperationsService>().FromInstance(service);
             container.Bind<IVehicleService>().FromInstance(vehicles);
-            container.Bind<IOrchestrator>().FromInstance(station.Orchestrator);
+            container.Bind<IOrchestrator>().FromInstance(orchestrator);
 
             GameObject managerObject = Child(station.Root, "Deformable Terrains", origin);
             station.Manager = managerObject.AddComponent<Manager>();
@@ -127,21 +125,17 @@ namespace Example.Scenes
             managerObject.GetComponent<ObiEmitter>().EmitterMaterial = ScriptableObject.CreateInstance<ObiEmitterMaterial>();
             station.Renderer = Child(station.Root, "Received particles", origin).AddComponent<ParticleDataRenderer>();
 
-            for (int i = 0; i < terrains; i++)
-            {
-                var data = new TerrainData { heightmapResolution = 33, size = new Vector3(8, 4, 8) };
-                var heights = new float[33, 33];
-                for (int z = 0; z < 33; z++)
-                    for (int x = 0; x < 33; x++)
-                        heights[z, x] = 0.25f;
-                data.SetHeights(0, 0, heights);
-                GameObject ground = Child(station.Root, "Ground " + i, origin + new Vector3(10 * i, 0, 0));
-                var terrain = ground.AddComponent<DeformableTerrain>();
-                ground.GetComponent<Terrain>().terrainData = data;
-                ground.GetComponent<TerrainCollider>().terrainData = data;
-                ground.AddComponent<DeformableTerrainWrapper>();
-                station.Terrain = station.Terrain ?? terrain;
-            }
+            var data = new TerrainData { heightmapResolution = 33, size = new Vector3(8, 4, 8) };
+            var heights = new float[33, 33];
+            for (int z = 0; z < 33; z++)
+                for (int x = 0; x < 33; x++)
+                    heights[z, x] = 0.25f;
+            data.SetHeights(0, 0, heights);
+            GameObject ground = Child(station.Root, "Ground", origin);
+            station.Terrain = ground.AddComponent<DeformableTerrain>();
+            ground.GetComponent<Terrain>().terrainData = data;
+            ground.GetComponent<TerrainCollider>().terrainData = data;
+            ground.AddComponent<DeformableTerrainWrapper>();
 
             if (simulation)
             {
