@@ -65,6 +65,66 @@ namespace Tests
             Assert.Equal(0f, control.bucketInput);
         }
 
+        private static T Child<T>(Transform parent, float z) where T : Component
+        {
+            var child = new GameObject(typeof(T).Name);
+            child.transform.SetParent(parent, false);
+            child.transform.localPosition = new Vector3(0f, 1f, z);
+            return child.AddComponent<T>();
+        }
+
+        [Fact]
+        public void BackhoeLoader_SeatSwitchesArmsAndMovesCargoBetweenAnchors_SameSeatTwiceDoesNothing()
+        {
+            CargoAnchorSwitcher back = null, front = null;
+            CargoManager cargo = null;
+            var backhoe = new ExcavatorBackhoe(ScriptableObject.CreateInstance<ExcavatorBackhoeSettings>());
+            Start<VPVehicleController>(g =>
+            {
+                g.AddComponent<WheelLoaderControl>();
+                g.AddComponent<ExcavatorLoaderControl>();
+                g.AddComponent<VPPIntegration>().miscellaneousTransforms = new[] { g.transform, g.transform, g.transform, g.transform };
+                // The back anchor comes first in the hierarchy: the loader orders them along the vehicle.
+                back = Child<CargoAnchorSwitcher>(g.transform, -4f);
+                front = Child<CargoAnchorSwitcher>(g.transform, 3f);
+                cargo = Child<CargoManager>(front.transform, 0.5f);
+            }, backhoe);
+            engine.working = true;
+            var seat = vehicle.GetInteriorComponent<IBackhoeLoader>();
+            var loader = vehicle.GetInteriorComponent<IWheelLoader>();
+            var loaderControl = go.GetComponent<WheelLoaderControl>();
+            var backhoeControl = go.GetComponent<ExcavatorLoaderControl>();
+            Assert.Equal(BackhoeLoader.SeatPositionType.front, seat.SeatPosition);
+            Assert.False(backhoe.Enabled);
+            backhoe.SetBoomInput(1f);
+            Assert.Equal(0f, backhoeControl.boomInput);
+
+            seat.SetSeatPosition(BackhoeLoader.SeatPositionType.back);
+            Assert.True(backhoe.Enabled);
+            Assert.False(loader.ArmEnabled);
+            backhoe.SetBoomInput(1f);
+            loader.SetBoomInput(1f);
+            Assert.Equal(1f, backhoeControl.boomInput);
+            Assert.Equal(0f, loaderControl.boomInput);
+            Assert.Same(back.transform, cargo.transform.parent);
+            Assert.Equal(-4f, cargo.transform.position.z, 3);
+            back.transform.position += Vector3.up;
+            Assert.Equal(2f, cargo.transform.position.y, 3);
+
+            // The same seat again neither re-disables the front arm nor re-anchors the cargo.
+            loader.ArmEnabled = true;
+            cargo.transform.SetParent(null, true);
+            seat.SetSeatPosition(BackhoeLoader.SeatPositionType.back);
+            Assert.True(loader.ArmEnabled);
+            Assert.Null(cargo.transform.parent);
+
+            cargo.transform.SetParent(back.transform, true);
+            seat.SetSeatPosition(BackhoeLoader.SeatPositionType.front);
+            Assert.False(backhoe.Enabled);
+            Assert.True(loader.ArmEnabled);
+            Assert.Same(front.transform, cargo.transform.parent);
+        }
+
         [Fact]
         public void Stabilizers_InputsReachControlWithEngineOn_MovingOnlyTowardALimitNotReached()
         {

@@ -8,11 +8,12 @@ namespace VehicleDynamics
     public class CargoAnchorSwitcher : MonoBehaviour
     {
         /// <summary>
-        /// The cargo follows this anchor from now on, keeping its place in the world at the switch.
+        /// The cargo goes to this anchor and follows it from now on.
         /// </summary>
         public void Anchor(CargoManager cargoManager)
         {
             cargoManager.transform.SetParent(transform, true);
+            cargoManager.transform.SetPositionAndRotation(transform.position, transform.rotation);
         }
 
         /// <summary>

@@ -52,6 +52,7 @@ namespace VehicleDynamics
             AddIfCreated(Engine.CreateIfEngine(this));
             AddIfCreated(Dumper.CreateIfDumper(this));
             AddIfCreated(WheelLoader.CreateIfWheelLoader(this));
+            AddIfCreated(BackhoeLoader.CreateIfBackhoeLoader(this));
             AddIfCreated(Stabilizers.CreateIfVehicleHasStabilizers(this));
             AddIfCreated(TransferController.CreateIfPickup(this));
             AddIfCreated(InclinometerController.CreateIfPickup(this));

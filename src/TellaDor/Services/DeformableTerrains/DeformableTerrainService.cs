@@ -294,7 +294,7 @@ namespace TellaDor.Services.DeformableTerrains
         /// <summary>
         /// The full accumulated history (backUpVertices) goes only to the requesting connection.
         /// Incremental tile updates are held back for 0.5 s afterwards so they don't arrive before
-        /// it.
+        /// it; the changes of those 0.5 s then go out folded into the history.
         /// </summary>
         private IEnumerator SendMeshesStatus(UnityEngine.Networking.NetworkMessage netmsg)
         {
@@ -312,6 +312,7 @@ namespace TellaDor.Services.DeformableTerrains
         private void InitialStatusSent()
         {
             _initialStatusSent = true;
+            netService.ClientSendMessageToServer(NetMessageType.DEFORMABLEMESH_TILEMODIFIED, new DeformableTerrainStatusNetMessage { Data = GetDeformableTerrainStatus(true) });
         }
         /// <summary>
         /// Vertices must be added to the pending list before either notification. Both
