@@ -2,13 +2,12 @@ using System;
 using System.IO;
 using System.Linq;
 using HutongGames.PlayMaker;
-using TellaDor.Configuration;
+using TellaDor;
 using TellaDor.HUD;
 using TellaDor.PlayMaker.Actions;
 using TellaDor.Services;
 using TellaDor.Services.ContextServiceSpace;
 using TellaDor.Services.TrainingManager;
-using TellaDor.SimulatorModes;
 using UnityEngine;
 using Xunit;
 using Zenject;
@@ -19,23 +18,26 @@ namespace Tests
     {
         private class Exercise : IExerciseConfiguration { }
 
-        private readonly DiContainer _container = new DiContainer();
+        private DiContainer _container;
         private IContextService Context => _container.Resolve<IContextService>();
         private TrainingManagerGlobalService Training => (TrainingManagerGlobalService)_container.Resolve<ITrainingManagerGlobalService>();
 
-        /// <summary>The host's bindings, on the shipped settings file or on the given settings text.</summary>
+        /// <summary>The station's services from its installer, on the shipped settings file or on the given settings text.</summary>
         private void Host(string settings = null)
         {
             EngineLoop.Reset();
             Debug.Console = false;
             string path = Path.GetTempFileName();
             File.WriteAllText(path, settings);
-            _container.Bind<IConfiguration>().FromInstance(settings == null ? new FileConfiguration() : new FileConfiguration(path));
+            var root = new GameObject("Station");
+            var services = new GameObject("Services");
+            services.transform.SetParent(root.transform);
+            services.AddComponent<CoroutineService>();
+            root.AddComponent<ServicesInstaller>().settingsFile = settings == null ? null : path;
+            var sceneContext = root.AddComponent<SceneContext>();
+            sceneContext.Run();
             File.Delete(path);
-            _container.Bind<ISimulatorModes>().To<ConfiguredSimulatorModes>();
-            _container.Bind<IContextService>().To<ContextService>();
-            _container.Bind<ITrainingManagerGlobalService>().To<TrainingManagerGlobalService>();
-            _container.Bind<ICoroutineService>().FromInstance(new GameObject("Services").AddComponent<CoroutineService>());
+            _container = sceneContext.Container;
             Context.Variables["ExerciseID"] = 12;
             Context.Variables["SessionID"] = 3401;
             Context.Variables["Trainee"] = "T1";

@@ -4,13 +4,9 @@ using System.Linq;
 using DeformableTerrainSystem;
 using Obi;
 using TellaDor;
-using TellaDor.Configuration;
-using TellaDor.Services;
-using TellaDor.Services.ContextServiceSpace;
 using TellaDor.Services.DeformableTerrains;
 using TellaDor.Services.Network;
 using TellaDor.Services.Network.Messages;
-using TellaDor.SimulatorModes;
 using UnityEngine;
 using VehicleDynamics;
 using Xunit;
@@ -20,7 +16,7 @@ namespace Tests
 {
     /// <summary>
     /// Two stations in one process, each with its terrains, its mode from its settings file, its
-    /// services bound by a container and started by its orchestrator. The instructor station is made
+    /// services bound by its installer and started by its orchestrator. The instructor station is made
     /// first, inactive, and joins when activated.
     /// </summary>
     public class StationsTests
@@ -58,12 +54,6 @@ namespace Tests
         {
             string settings = Path.GetTempFileName();
             File.WriteAllText(settings, "SimulatorMode=" + mode + "\n");
-            var container = new DiContainer();
-            container.Bind<IConfiguration>().FromInstance(new FileConfiguration(settings));
-            File.Delete(settings);
-            container.Bind<ISimulatorModes>().To<ConfiguredSimulatorModes>();
-            container.Bind<IContextService>().To<ContextService>();
-
             var s = new Station { Root = new GameObject(mode) };
             GameObject services = Child(s.Root, "Services", origin);
             s.Net = services.AddComponent<NetworkMessageService>();
@@ -71,10 +61,6 @@ namespace Tests
             s.Cargo = services.AddComponent<SceneryCargoManager>();
             var vehicles = services.AddComponent<VehicleService>();
             s.Orchestrator = services.AddComponent<Orchestrator>();
-            container.Bind<INetworkMessageService>().FromInstance(s.Net);
-            container.Bind<IDeformableTerrainsOperationsService>().FromInstance(s.Service);
-            container.Bind<IVehicleService>().FromInstance(vehicles);
-            container.Bind<IOrchestrator>().FromInstance(s.Orchestrator);
 
             GameObject manager = Child(s.Root, "Manager", origin);
             s.Manager = manager.AddComponent<Manager>();
@@ -124,8 +110,9 @@ namespace Tests
                 blade.AddComponent<TerrainModifierWrapper>();
             }
 
-            foreach (MonoBehaviour behaviour in s.Root.GetComponentsInChildren<MonoBehaviour>(true))
-                container.Inject(behaviour);
+            s.Root.AddComponent<ServicesInstaller>().settingsFile = settings;
+            s.Root.AddComponent<SceneContext>().Run();
+            File.Delete(settings);
             return s;
         }
 

@@ -3,20 +3,19 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using HutongGames.PlayMaker;
-using TellaDor.Configuration;
+using TellaDor;
 using TellaDor.HUD;
 using TellaDor.PlayMaker.Actions;
 using TellaDor.Services;
 using TellaDor.Services.ContextServiceSpace;
 using TellaDor.Services.TrainingManager;
-using TellaDor.SimulatorModes;
 using UnityEngine;
 using Zenject;
 
 namespace Example.Scenes
 {
     /// <summary>
-    /// The exercise-flow actions in a state machine whose host binds the station's services (on the
+    /// The exercise-flow actions in a state machine whose host runs the station's services installer (on the
     /// example's settings file, an instructor station): each state holds one action and is entered in
     /// turn; after each the sent events, the FSM values and the context are printed.
     /// </summary>
@@ -32,12 +31,14 @@ namespace Example.Scenes
             EngineLoop.Reset();
             string settings = Path.Combine(AppContext.BaseDirectory, "Scenes", "flow-settings.ini");
             Console.WriteLine("settings: " + File.ReadAllText(settings).Trim().Replace("\n", "; "));
-            var container = new DiContainer();
-            container.Bind<IConfiguration>().FromInstance(new FileConfiguration(settings));
-            container.Bind<ISimulatorModes>().To<ConfiguredSimulatorModes>();
-            container.Bind<IContextService>().To<ContextService>();
-            container.Bind<ITrainingManagerGlobalService>().To<TrainingManagerGlobalService>();
-            container.Bind<ICoroutineService>().FromInstance(new GameObject("Services").AddComponent<CoroutineService>());
+            var root = new GameObject("Station");
+            var services = new GameObject("Services");
+            services.transform.SetParent(root.transform);
+            services.AddComponent<CoroutineService>();
+            root.AddComponent<ServicesInstaller>().settingsFile = settings;
+            var sceneContext = root.AddComponent<SceneContext>();
+            sceneContext.Run();
+            DiContainer container = sceneContext.Container;
             var context = container.Resolve<IContextService>();
             var training = (TrainingManagerGlobalService)container.Resolve<ITrainingManagerGlobalService>();
 

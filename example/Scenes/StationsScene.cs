@@ -4,11 +4,8 @@ using DeformableTerrainSystem;
 using Obi;
 using TellaDor;
 using TellaDor.Configuration;
-using TellaDor.Services;
-using TellaDor.Services.ContextServiceSpace;
 using TellaDor.Services.DeformableTerrains;
 using TellaDor.Services.Network;
-using TellaDor.SimulatorModes;
 using UnityEngine;
 using VehicleDynamics;
 using Zenject;
@@ -17,7 +14,7 @@ namespace Example.Scenes
 {
     /// <summary>
     /// The simulation and the instructor stations in one process, each from its own settings file, with
-    /// its own terrain (8 x 8 m, 33 x 33 samples, ground 1 m high), services bound by its container and
+    /// its own terrain (8 x 8 m, 33 x 33 samples, ground 1 m high), services bound by its installer and
     /// started by its orchestrator. The simulation station's dozer cuts a trench along z; the instructor
     /// joins after 1 s. It prints the lowest ground on both sides, the samples whose heights differ by
     /// more than the thousandth the network carries, the particles on the simulation side and those the
@@ -95,28 +92,20 @@ namespace Example.Scenes
 
         /// <summary>
         /// Builds a station as its scene holds it: services, terrain manager, particle renderer,
-        /// the terrain with its wrapper and, on the simulation station, the dozer; then the
-        /// container fills every object's injections, as the host's scene context does.
+        /// the terrain with its wrapper and, on the simulation station, the dozer; then the host's
+        /// scene context runs the project's services installer and fills every object's injections.
         /// </summary>
         public static Station Build(string settings, Vector3 origin)
         {
-            var container = new DiContainer();
-            container.Bind<IConfiguration>().FromInstance(new FileConfiguration(settings));
-            container.Bind<ISimulatorModes>().To<ConfiguredSimulatorModes>();
-            container.Bind<IContextService>().To<ContextService>();
-            bool simulation = container.Resolve<ISimulatorModes>().IsSimulationMode();
+            bool simulation = new FileConfiguration(settings).GetStrValue("SimulatorMode") == "Simulation";
 
             var station = new Station { Root = new GameObject(simulation ? "Simulation station" : "Instructor station") };
             GameObject services = Child(station.Root, "Services", origin);
-            var net = services.AddComponent<NetworkMessageService>();
-            var service = services.AddComponent<DeformableTerrainService>();
+            services.AddComponent<NetworkMessageService>();
+            services.AddComponent<DeformableTerrainService>();
             services.AddComponent<SceneryCargoManager>();
             var vehicles = services.AddComponent<VehicleService>();
-            var orchestrator = services.AddComponent<Orchestrator>();
-            container.Bind<INetworkMessageService>().FromInstance(net);
-            container.Bind<IDeformableTerrainsOperationsService>().FromInstance(service);
-            container.Bind<IVehicleService>().FromInstance(vehicles);
-            container.Bind<IOrchestrator>().FromInstance(orchestrator);
+            services.AddComponent<Orchestrator>();
 
             GameObject managerObject = Child(station.Root, "Deformable Terrains", origin);
             station.Manager = managerObject.AddComponent<Manager>();
@@ -161,10 +150,8 @@ namespace Example.Scenes
                 blade.AddComponent<TerrainModifierWrapper>();
             }
 
-            foreach (MonoBehaviour behaviour in station.Root.GetComponentsInChildren<MonoBehaviour>(true))
-            {
-                container.Inject(behaviour);
-            }
+            station.Root.AddComponent<ServicesInstaller>().settingsFile = settings;
+            station.Root.AddComponent<SceneContext>().Run();
             return station;
         }
 
