@@ -375,8 +375,8 @@ namespace Tests
             var backhoe = new ExcavatorBackhoe(Settings<ExcavatorBackhoeSettings>(s => s.isAguilonModeAlwaysActive = true));
             Start(backhoe);
             Run(true);
-            // A wall at the right of the boom stops the swing to the right only; the boom, arm and
-            // bucket do not look at the boom's contact.
+            // A wall at the right of the boom stops the swing to the right only; the arm and bucket,
+            // further out, do not look at the boom's contact.
             Touch(1, new Vector3(1, 1.5f, 1), Vector3.left);
             backhoe.SetSwingInput(1f);
             Assert.Equal(0f, control.swingInput);
