@@ -114,6 +114,7 @@ public class PanelTests
         KeyOnAndLampTest();
         Assert.False(Lit(_fail.caution));
         _bus.Write(DataBusKey.Breakdown, Failure(Id.HighCoolingLiquidTemperature, true));
+        Assert.False(Lit(_fail.coolingLiquidOverheatingWhite));
         _bus.Write(DataBusKey.Breakdown, Failure(Id.MissingCoolingLiquidTemperatureFeedback, true));
         _bus.Write(DataBusKey.Breakdown, Failure(Id.LowMotorOilPreassure, true));
         Assert.True(Lit(_fail.coolingLiquidOverheatingRed) && Lit(_fail.coolingLiquidOverheatingAmbar) && Lit(_fail.oilPressureRed));

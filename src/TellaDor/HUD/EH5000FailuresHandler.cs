@@ -304,7 +304,7 @@ namespace TellaDor.HUD
 
                     // Lights are touched only while the key is on. Stored flags are applied when
                     // the lamp test ends.
-                    if(_keyState != -1) { SetActive(_descFailures.coolingLiquidOverheatingRed, _isCoolingLiquidFailure); }
+                    if(_keyState != -1) { SetActive(_descFailures.coolingLiquidOverheatingRed, _isCoolingLiquidFailure); SetActive(_descFailures.coolingLiquidOverheatingWhite, !_isCoolingLiquidMissingSignal && !_isCoolingLiquidFailure); }
 
                 }
 
