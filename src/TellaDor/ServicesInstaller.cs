@@ -23,8 +23,8 @@ namespace TellaDor
         {
             Container.Bind<IConfiguration>().FromInstance(string.IsNullOrEmpty(settingsFile) ? new FileConfiguration() : new FileConfiguration(settingsFile));
             Container.Bind<ISimulatorModes>().To<ConfiguredSimulatorModes>();
-            Container.Bind<IContextService>().To<ContextService>();
-            Container.Bind<ITrainingManagerGlobalService>().To<TrainingManagerGlobalService>();
+            Container.Bind<IContextService>().To<ContextService>().AsSingle();
+            Container.Bind<ITrainingManagerGlobalService>().To<TrainingManagerGlobalService>().AsSingle();
             BindFromScene<ICoroutineService, CoroutineService>();
             BindFromScene<INetworkMessageService, NetworkMessageService>();
             BindFromScene<IDeformableTerrainsOperationsService, DeformableTerrainService>();

@@ -1,6 +1,7 @@
 // Stand-in for Zenject, the dependency-injection container: the [Inject] attribute and a small
-// container whose bindings (FromInstance, To<T>) fill the [Inject] fields, properties and methods of
-// an object, private ones and those of its base classes too, as the host's scene context does.
+// container whose bindings (FromInstance; To<T>, a new T per resolve unless AsSingle) fill the
+// [Inject] fields, properties and methods of an object, private ones and those of its base classes
+// too, as the host's scene context does.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -53,19 +54,26 @@ namespace Zenject
 
         public void FromInstance(TContract instance) => _container.AddBinding(typeof(TContract), () => instance);
 
-        /// <summary>One TConcrete for the contract, made and injected when first resolved.</summary>
-        public void To<TConcrete>() where TConcrete : TContract, new()
+        /// <summary>A new TConcrete, injected, each time the contract is resolved; after AsSingle, the first one.</summary>
+        public ScopeBinder To<TConcrete>() where TConcrete : TContract, new()
         {
-            object instance = null;
+            var scope = new ScopeBinder();
+            object single = null;
             _container.AddBinding(typeof(TContract), () =>
             {
-                if (instance == null)
-                {
-                    instance = new TConcrete();
-                    _container.Inject(instance);
-                }
-                return instance;
+                if (scope.Single && single != null) return single;
+                object instance = new TConcrete();
+                _container.Inject(instance);
+                return scope.Single ? single = instance : instance;
             });
+            return scope;
         }
+    }
+
+    public class ScopeBinder
+    {
+        internal bool Single { get; private set; }
+
+        public void AsSingle() => Single = true;
     }
 }
