@@ -1,5 +1,5 @@
 // Stand-in for the engine's (Unity's) assets and effects: Material and Mesh as plain objects, a
-// ParticleSystem that only records that it plays (no drawing), Random, and Instantiate with a parent
+// ParticleSystem whose Play draws nothing, Random, and Instantiate with a parent
 // and a pose.
 namespace UnityEngine
 {
@@ -10,9 +10,8 @@ namespace UnityEngine
     public partial class ParticleSystem : Component
     {
         private MinMaxCurve _startLifetime = 5f;
-        public bool isPlaying { get; private set; }
         public MainModule main => new MainModule(this);
-        public void Play() => isPlaying = true;
+        public void Play() { }
 
         public struct MinMaxCurve
         {
