@@ -1,5 +1,3 @@
-// Plain stand-in for the terrain renderer (drawing is the engine's part): it keeps the visual-merge
-// settings that the terrain reads and draws nothing.
 using Obi;
 using UnityEngine;
 
