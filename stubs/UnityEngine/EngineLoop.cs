@@ -108,12 +108,6 @@ namespace UnityEngine
             foreach (var c in Coroutines.Where(c => c.Owner == owner && which(c)).ToList()) Finish(c);
         }
 
-        internal static IEnumerator Delayed(MonoBehaviour owner, string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Send(owner, methodName);
-        }
-
         private static void Finish(Coroutine c)
         {
             c.Done = true;
@@ -175,10 +169,7 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; internal set; } = 0.02f;
         public static float smoothDeltaTime { get; internal set; } = 0.02f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
-        public static float realtimeSinceStartup => (float)(DateTime.UtcNow - Start).TotalSeconds;
-        private static readonly DateTime Start = DateTime.UtcNow;
     }
 
     public class YieldInstruction { }
@@ -193,28 +184,6 @@ namespace UnityEngine
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-        public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting => !_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-        public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting => _predicate();
-    }
 
     public sealed class Coroutine : YieldInstruction
     {
@@ -242,13 +211,12 @@ namespace UnityEngine
         }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
     /// <summary>The log goes to the console; the last messages are kept so a run can read them.</summary>
     public static class Debug
     {
         public static readonly List<(LogType type, string message)> Messages = new List<(LogType, string)>();
-        public static bool isDebugBuild => true;
 
         private static void Write(LogType type, object message)
         {
@@ -262,34 +230,19 @@ namespace UnityEngine
         public static bool Console { get; set; } = true;
 
         public static void Log(object message) => Write(LogType.Log, message);
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, message);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogError(object message, Object context) => Write(LogType.Error, message);
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void LogException(Exception e) => Write(LogType.Exception, e);
-        public static void LogException(Exception e, Object context) => Write(LogType.Exception, e);
-        public static void Assert(bool condition, object message = null) { if (!condition) Write(LogType.Assert, message ?? "Assertion failed"); }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-        public static void Break() { }
     }
 
     public static partial class Application
     {
         public static bool isPlaying => true;
-        public static bool isEditor => false;
         /// <summary>Set when the program asks to quit, so that a run can see it.</summary>
         public static bool QuitRequested { get; private set; }
         public static void Quit() => QuitRequested = true;
-        public static string dataPath => System.AppContext.BaseDirectory;
-        public static string persistentDataPath => System.AppContext.BaseDirectory;
         public static string streamingAssetsPath => System.IO.Path.Combine(System.AppContext.BaseDirectory, "StreamingAssets");
-        public static int targetFrameRate { get; set; } = -1;
     }
 }

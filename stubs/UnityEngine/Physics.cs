@@ -5,15 +5,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Force, Acceleration, VelocityChange }
 
     [System.Flags]
     public enum RigidbodyConstraints
     {
         None = 0,
-        FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
-        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
-        FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+        FreezeRotationZ = 64
     }
 
     public partial class Rigidbody : Component
@@ -30,23 +28,13 @@ namespace UnityEngine
         public readonly List<Applied> torques = new List<Applied>();
 
         public float mass = 1f;
-        public float drag, angularDrag = 0.05f;
-        public bool isKinematic, useGravity = true;
-        public Vector3 velocity, angularVelocity, centerOfMass, inertiaTensor = Vector3.one;
+        public bool isKinematic;
+        public Vector3 velocity, angularVelocity;
         public RigidbodyConstraints constraints;
-        public float maxAngularVelocity = 7f;
 
-        public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-        public Vector3 worldCenterOfMass => transform.TransformPoint(centerOfMass);
-        public void MovePosition(Vector3 p) => position = p;
-        public void MoveRotation(Quaternion r) => rotation = r;
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => forces.Add(new Applied { value = force, mode = mode });
         public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => forces.Add(new Applied { value = force, mode = mode, relative = true });
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => torques.Add(new Applied { value = torque, mode = mode });
         public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => torques.Add(new Applied { value = torque, mode = mode, relative = true });
-        public Vector3 GetPointVelocity(Vector3 worldPoint) => velocity + Vector3.Cross(angularVelocity, worldPoint - worldCenterOfMass);
     }
 
     public partial class Collider : Component
@@ -61,8 +49,6 @@ namespace UnityEngine
     {
         public Vector3 point;
         public Vector3 normal;
-        public float separation;
-        public Collider thisCollider;
         public Collider otherCollider;
     }
 
@@ -70,13 +56,8 @@ namespace UnityEngine
     {
         public ContactPoint[] contacts = new ContactPoint[0];
         public Collider collider;
-        public Vector3 relativeVelocity;
-        public Vector3 impulse;
-        public GameObject gameObject => collider?.gameObject;
-        public Transform transform => collider?.transform;
         public Rigidbody rigidbody => collider?.attachedRigidbody;
         public int contactCount => contacts.Length;
-        public ContactPoint GetContact(int index) => contacts[index];
         public int GetContacts(ContactPoint[] buffer)
         {
             int n = System.Math.Min(buffer.Length, contacts.Length);
