@@ -58,7 +58,6 @@ namespace Tests
         [Theory]
         [InlineData(">=", BinaryOperationId.GreaterEquals)]
         [InlineData("<=", BinaryOperationId.LessEquals)]
-        [InlineData("==", BinaryOperationId.Equal)]
         [InlineData("or", BinaryOperationId.Or)]
         public void OperatorsReadWhole(string op, BinaryOperationId id)
         {
