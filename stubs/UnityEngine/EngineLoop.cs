@@ -154,6 +154,7 @@ namespace UnityEngine
                         break;
                 }
                 c.Waiting = top.Current;
+                c.WaitingSince = Frame;
                 return;
             }
         }
@@ -192,6 +193,7 @@ namespace UnityEngine
         internal readonly string MethodName;
         internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
         internal object Waiting;
+        internal int WaitingSince;
         internal bool Done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
@@ -206,6 +208,7 @@ namespace UnityEngine
             {
                 case WaitForSeconds w: return Time.time >= w.Until - 1e-5f;
                 case Coroutine other: return other.Done;
+                case null: return EngineLoop.Frame > WaitingSince; // yield null waits for the next frame
                 default: return true;
             }
         }

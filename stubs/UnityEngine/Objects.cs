@@ -40,6 +40,9 @@ namespace UnityEngine
                 case GameObject go:
                     foreach (var child in go.transform.Children.ToList()) DestroyImmediate(child.gameObject);
                     foreach (var c in go.Components.ToList()) DestroyImmediate(c);
+                    go.transform.parent?.Children.Remove(go.transform);
+                    go.transform.destroyed = true;
+                    Live.Remove(go.transform);
                     break;
                 case Transform _:
                     return; // a transform goes with its game object
