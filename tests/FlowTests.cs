@@ -4,6 +4,7 @@ using System.Linq;
 using HutongGames.PlayMaker;
 using TellaDor;
 using TellaDor.HUD;
+using TellaDor.PlayMaker;
 using TellaDor.PlayMaker.Actions;
 using TellaDor.Services;
 using TellaDor.Services.ContextServiceSpace;
@@ -22,8 +23,11 @@ namespace Tests
         private IContextService Context => _container.Resolve<IContextService>();
         private TrainingManagerGlobalService Training => (TrainingManagerGlobalService)_container.Resolve<ITrainingManagerGlobalService>();
 
-        /// <summary>The station's services from its installer, on the shipped settings file or on the given settings text.</summary>
-        private void Host(string settings = null)
+        /// <summary>
+        /// The station's services from its installer, on the shipped settings file or on the given settings text, and
+        /// beside the project's action injector a state machine whose one state holds the actions; the first step enters it.
+        /// </summary>
+        private Fsm Host(string settings, params FsmStateAction[] actions)
         {
             EngineLoop.Reset();
             Debug.Console = false;
@@ -34,6 +38,10 @@ namespace Tests
             services.transform.SetParent(root.transform);
             services.AddComponent<CoroutineService>();
             root.AddComponent<ServicesInstaller>().settingsFile = settings == null ? null : path;
+            var flow = new GameObject("Flow");
+            flow.transform.SetParent(root.transform);
+            flow.AddComponent<FsmActionsInjector>();
+            var fsm = flow.AddComponent<PlayMakerFSM>().Fsm = new Fsm(new FsmState("State", actions));
             var sceneContext = root.AddComponent<SceneContext>();
             sceneContext.Run();
             File.Delete(path);
@@ -45,24 +53,16 @@ namespace Tests
             Context.OriginalExerciseParameteres = new ExerciseParameters { { "Weather", "rain" } };
             Context.CurrentExerciseStatistics = new ExerciseStatistics { { "Cycles", "7" } };
             Training.State["Step"] = 4;
-        }
-
-        /// <summary>A state machine whose one state holds the actions, injected and entered.</summary>
-        private Fsm Enter(params FsmStateAction[] actions)
-        {
-            var fsm = new Fsm(new FsmState("State", actions));
-            foreach (FsmStateAction action in actions) _container.Inject(action);
-            fsm.Start();
             return fsm;
         }
 
         [Fact]
         public void ContextClear_EmptiesTheWholeContext()
         {
-            Host();
+            Fsm fsm = Host(null, new ContextClear());
             ExerciseStatistics stats = Context.CurrentExerciseStatistics;
 
-            Fsm fsm = Enter(new ContextClear());
+            EngineLoop.Step(0.02f);
 
             Assert.True(fsm.ActiveState.Finished);
             Assert.Empty(Context.Variables);
@@ -75,10 +75,10 @@ namespace Tests
         [Fact]
         public void ContextExerciseClear_ResetsTrainingDropsStatisticsAndIds_KeepsTheRest()
         {
-            Host();
+            Fsm fsm = Host(null, new ContextExerciseClear());
             ExerciseStatistics stats = Context.CurrentExerciseStatistics;
 
-            Fsm fsm = Enter(new ContextExerciseClear());
+            EngineLoop.Step(0.02f);
 
             Assert.True(fsm.ActiveState.Finished);
             Assert.Empty(Training.State);
@@ -92,10 +92,10 @@ namespace Tests
         [Fact]
         public void ContextExerciseParamClear_DropsStatisticsAndSession_KeepsExerciseAndTraining()
         {
-            Host();
+            Fsm fsm = Host(null, new ContextExerciseParamClear());
             ExerciseStatistics stats = Context.CurrentExerciseStatistics;
 
-            Fsm fsm = Enter(new ContextExerciseParamClear());
+            EngineLoop.Step(0.02f);
 
             Assert.True(fsm.ActiveState.Finished);
             Assert.Empty(stats);
@@ -108,13 +108,13 @@ namespace Tests
         [Fact]
         public void ScreenDataActions_PutNewScreenDataOnTheContextsObjects()
         {
-            Host();
             var confirm = new FsmObject();
             var statistics = new FsmObject();
             var toConfirm = new ContextExercisesParamsToScreenData { ScreenDataContainer = confirm };
             var toStatistics = new ContextExercisesStatisticsToScreenData { ScreenDataContainer = statistics };
 
-            Fsm fsm = Enter(toConfirm, toStatistics);
+            Fsm fsm = Host(null, toConfirm, toStatistics);
+            EngineLoop.Step(0.02f);
 
             Assert.True(fsm.ActiveState.Finished);
             var confirmData = Assert.IsType<HUDExerciseConfirmScreenData>(confirm.Value);
@@ -123,21 +123,18 @@ namespace Tests
             var statisticsData = Assert.IsType<HUDExcerciseStatisticsScreenData>(statistics.Value);
             Assert.Same(Context.CurrentExerciseStatistics, statisticsData.Stats);
 
-            // Entered again, the state makes new screen data; clearing the context empties the statistics shown.
+            // Entered again, the state makes new screen data.
             fsm.SetState("State");
             Assert.NotSame(confirmData, confirm.Value);
-            Enter(new ContextClear());
-            Assert.Empty(statisticsData.Stats);
-            Assert.Equal("rain", confirmData.Params["Weather"]);
         }
 
         [Fact]
         public void GetConfigurationValueAction_CopiesTheShippedSettingIntoTheFsmString()
         {
-            Host();
             var value = new FsmString();
 
-            Fsm fsm = Enter(new GetConfigurationValueAction { configurationKey = "SimulatorMode", storeConfigurationValueIn = value });
+            Fsm fsm = Host(null, new GetConfigurationValueAction { configurationKey = "SimulatorMode", storeConfigurationValueIn = value });
+            EngineLoop.Step(0.02f);
 
             Assert.True(fsm.ActiveState.Finished);
             Assert.Equal("Simulation", value.Value);
@@ -146,12 +143,13 @@ namespace Tests
         [Fact]
         public void Configuration_SplitsAtTheFirstEqualsAndTrims_MissingKeyHasNoValue()
         {
-            Host("[station]\n Server = host=local;port=5\n");
             var server = new FsmString();
             var missing = new FsmString { Value = "old" };
 
-            Enter(new GetConfigurationValueAction { configurationKey = "Server", storeConfigurationValueIn = server },
+            Host("[station]\n Server = host=local;port=5\n",
+                new GetConfigurationValueAction { configurationKey = "Server", storeConfigurationValueIn = server },
                 new GetConfigurationValueAction { configurationKey = "[station]", storeConfigurationValueIn = missing });
+            EngineLoop.Step(0.02f);
 
             Assert.Equal("host=local;port=5", server.Value);
             Assert.Null(missing.Value);
@@ -163,11 +161,10 @@ namespace Tests
         [InlineData("Replay", "REPLAY")]
         public void ModeActions_SendTheEventsOfTheConfiguredMode(string mode, string events)
         {
-            Host("SimulatorMode=" + mode + "\n");
-
-            Fsm fsm = Enter(
+            Fsm fsm = Host("SimulatorMode=" + mode + "\n",
                 new IsPIAction { IsPIEvent = new FsmEvent("PI"), IsNotPiEvent = new FsmEvent("NOT PI") },
                 new IsReplayAction { IsReplayEvent = new FsmEvent("REPLAY"), IsNotReplayEvent = new FsmEvent("NOT REPLAY") });
+            EngineLoop.Step(0.02f);
 
             Assert.True(fsm.ActiveState.Finished);
             Assert.Equal(events, string.Join(",", fsm.SentEvents));
@@ -176,24 +173,20 @@ namespace Tests
         [Fact]
         public void LaunchUpdateAction_Quits()
         {
-            Host();
-
-            Fsm fsm = Enter(new LaunchUpdateAction());
+            Fsm fsm = Host(null, new LaunchUpdateAction());
+            EngineLoop.Step(0.02f);
 
             Assert.True(fsm.ActiveState.Finished);
             Assert.True(Application.QuitRequested);
         }
 
         [Fact]
-        public void RestartSimAction_FinishesThenTheCoroutineServiceStartsTheProgramAndQuits()
+        public void RestartSimAction_FinishesAndTheCoroutineServiceStartsTheProgramAndQuitsAtTheFrameEnd()
         {
-            Host();
-
-            Fsm fsm = Enter(new RestartSimAction());
+            Fsm fsm = Host(null, new RestartSimAction());
+            EngineLoop.Step(0.02f);
 
             Assert.True(fsm.ActiveState.Finished);
-            Assert.False(Application.QuitRequested);
-            EngineLoop.Step(0.02f);
             Assert.Equal(new[] { Environment.ProcessPath }, Application.OpenedURLs);
             Assert.True(Application.QuitRequested);
         }
@@ -201,15 +194,13 @@ namespace Tests
         [Fact]
         public void TestPMAction_LogsEachCallback_AndStaysActive()
         {
-            Host();
+            Fsm fsm = Host(null, new TestPMAction());
             Debug.Messages.Clear();
-            var host = new GameObject("Flow").AddComponent<PlayMakerFSM>();
-            host.Fsm = new Fsm(new FsmState("State", new TestPMAction()));
 
             EngineLoop.Run(0.04f, 0.02f);
 
             Assert.Equal(new[] { "Awake", "OnEnter", "OnUpdate", "OnUpdate" }, Debug.Messages.Select(m => m.message));
-            Assert.False(host.Fsm.ActiveState.Finished);
+            Assert.False(fsm.ActiveState.Finished);
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Linq;
 using HutongGames.PlayMaker;
 using TellaDor;
 using TellaDor.HUD;
+using TellaDor.PlayMaker;
 using TellaDor.PlayMaker.Actions;
 using TellaDor.Services;
 using TellaDor.Services.ContextServiceSpace;
@@ -16,8 +17,9 @@ namespace Example.Scenes
 {
     /// <summary>
     /// The exercise-flow actions in a state machine whose host runs the station's services installer (on the
-    /// example's settings file, an instructor station): each state holds one action and is entered in
-    /// turn; after each the sent events, the FSM values and the context are printed.
+    /// example's settings file, an instructor station), whose actions the project's injector beside it fills:
+    /// each state holds one action and is entered in turn; after each the sent events, the FSM values, the
+    /// context and whether the state asked to quit are printed.
     /// </summary>
     public static class FlowScene
     {
@@ -36,12 +38,6 @@ namespace Example.Scenes
             services.transform.SetParent(root.transform);
             services.AddComponent<CoroutineService>();
             root.AddComponent<ServicesInstaller>().settingsFile = settings;
-            var sceneContext = root.AddComponent<SceneContext>();
-            sceneContext.Run();
-            DiContainer container = sceneContext.Container;
-            var context = container.Resolve<IContextService>();
-            var training = (TrainingManagerGlobalService)container.Resolve<ITrainingManagerGlobalService>();
-
             var station = new FsmString();
             var confirm = new FsmObject();
             var statistics = new FsmObject();
@@ -57,8 +53,15 @@ namespace Example.Scenes
                 new FsmState("Clear", new ContextClear()),
                 new FsmState("LaunchUpdate", new LaunchUpdateAction()),
                 new FsmState("RestartSim", new RestartSimAction()));
-            foreach (FsmStateAction action in fsm.States.SelectMany(s => s.Actions))
-                container.Inject(action);
+            var flow = new GameObject("Flow");
+            flow.transform.SetParent(root.transform);
+            flow.AddComponent<FsmActionsInjector>();
+            flow.AddComponent<PlayMakerFSM>().Fsm = fsm;
+            var sceneContext = root.AddComponent<SceneContext>();
+            sceneContext.Run();
+            DiContainer container = sceneContext.Container;
+            var context = container.Resolve<IContextService>();
+            var training = (TrainingManagerGlobalService)container.Resolve<ITrainingManagerGlobalService>();
 
             // The host has loaded an exercise and started a session.
             context.Variables["ExerciseID"] = 12;
@@ -69,8 +72,6 @@ namespace Example.Scenes
             context.CurrentExerciseStatistics = new ExerciseStatistics { { "Cycles", "7" }, { "Spilled", "1.5 t" } };
             training.State["Step"] = 4;
 
-            var host = new GameObject("Flow").AddComponent<PlayMakerFSM>();
-            host.Fsm = fsm;
             int events = 0;
             foreach (FsmState state in fsm.States)
             {
@@ -80,6 +81,8 @@ namespace Example.Scenes
                     context.CurrentExerciseStatistics ??= new ExerciseStatistics { { "Cycles", "2" } };
                     Console.WriteLine($"  (host: session {context.Variables["SessionID"]}, statistics {Show(context.CurrentExerciseStatistics)})");
                 }
+                // The stand-in keeps a quit request until the loop is reset; it is cleared so that each state shows its own.
+                typeof(Application).GetProperty(nameof(Application.QuitRequested)).SetValue(null, false);
                 if (state != fsm.States[0])
                     fsm.SetState(state.Name);
                 EngineLoop.Step(0.02f); // the first step starts the host, which enters the first state

@@ -1,7 +1,7 @@
 // Stand-in for Zenject, the dependency-injection container: the [Inject] attribute and a small
 // container whose bindings (FromInstance; To<T>, a new T per resolve unless AsSingle) fill the
 // [Inject] fields, properties and methods of an object, private ones and those of its base classes
-// too, as the host's scene context does.
+// too, as the host's scene context does. A container resolves DiContainer as itself.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,6 +15,8 @@ namespace Zenject
     public class DiContainer
     {
         private readonly Dictionary<Type, Func<object>> _bindings = new Dictionary<Type, Func<object>>();
+
+        public DiContainer() { _bindings[typeof(DiContainer)] = () => this; }
 
         public ConcreteBinder<TContract> Bind<TContract>() => new ConcreteBinder<TContract>(this);
 
