@@ -15,6 +15,7 @@ namespace Tests
         private ExcavatorLoaderControl control;
         private Transform[] joints;
         private Vehicle vehicle;
+        private Collider ground;
 
         /// <summary>
         /// A tracked machine of physics type T, its arm joints (swing, boom, arm, bucket) each with a
@@ -48,6 +49,7 @@ namespace Tests
             control.armJoint = joints[2];
             control.rearBucketJoint = control.frontBucketJoint = joints[3];
             go.AddComponent<VPPIntegration>().miscellaneousTransforms = joints;
+            ground = new GameObject("ground").AddComponent<BoxCollider>();
             vehicle = go.AddComponent<Vehicle>();
             foreach (object c in components)
             {
@@ -73,13 +75,15 @@ namespace Tests
             machine.data.Set(Channel.Vehicle, 3, working ? 1 : 0);
         }
 
-        private void Touch(int joint, Vector3 point, Vector3 normal)
+        /// <summary>The joint starts touching the collider, the ground unless another is given.</summary>
+        private void Touch(int joint, Vector3 point, Vector3 normal, Collider other = null)
         {
             var contact = new ContactPoint { point = point, normal = normal };
-            joints[joint].gameObject.SendMessage("OnCollisionEnter", new Collision { contacts = new[] { contact } });
+            joints[joint].gameObject.SendMessage("OnCollisionEnter", new Collision { contacts = new[] { contact }, collider = other ?? ground });
         }
 
-        private void Release(int joint) => joints[joint].gameObject.SendMessage("OnCollisionExit", new Collision());
+        private void Release(int joint, Collider other = null) =>
+            joints[joint].gameObject.SendMessage("OnCollisionExit", new Collision { collider = other ?? ground });
 
         private static T Settings<T>(System.Action<T> set = null) where T : ExcavatorSettings
         {
@@ -395,6 +399,31 @@ namespace Tests
             Assert.Equal((0f, 0f, 1f), (control.boomInput, control.armInput, control.frontBucketInput));
             backhoe.SetSwingInput(1f);
             Assert.Equal(1f, control.swingInput);
+        }
+
+        [Fact]
+        public void Collision_ContactsKeptPerCollider_ARockLeavingLeavesTheGroundsContact()
+        {
+            var backhoe = new ExcavatorBackhoe(Settings<ExcavatorBackhoeSettings>());
+            Start(backhoe);
+            Run(true);
+            var bucket = joints[3].GetComponent<CollisionChecker>();
+            var rock = new GameObject("rock").AddComponent<BoxCollider>();
+            Touch(3, new Vector3(0, 0.5f, 7), Vector3.up);
+            Touch(3, new Vector3(1, 0.5f, 7), Vector3.up, rock);
+            Assert.Equal(new Vector3(0.5f, 0.5f, 7), bucket.CollisionPoint);
+
+            Release(3, rock);
+            Assert.Equal(new Vector3(0, 0.5f, 7), bucket.CollisionPoint);
+            Assert.Equal(100f, control.boomInputGravity);
+            backhoe.SetArmInput(-1f);
+            Assert.Equal(0f, control.armInput);
+
+            Release(3);
+            Assert.Equal(Vector3.zero, bucket.CollisionPoint);
+            Assert.Equal(3f, control.boomInputGravity);
+            backhoe.SetArmInput(-1f);
+            Assert.Equal(-1f, control.armInput);
         }
 
         [Fact]

@@ -61,7 +61,8 @@ namespace Example.Scenes
             var rpm = vehicle.GetInteriorComponent<IHydraulicRPMControl>();
             var priority = vehicle.GetInteriorComponent<IExcavatorPriorityModes>();
             var heavyLoad = vehicle.GetInteriorComponent<IHeavyLoadMode>();
-            var bucketContact = new Collision { contacts = new[] { new ContactPoint { point = new Vector3(0, 0.5f, 7), normal = Vector3.up } } };
+            var ground = new GameObject("Ground").AddComponent<BoxCollider>();
+            var bucketContact = new Collision { contacts = new[] { new ContactPoint { point = new Vector3(0, 0.5f, 7), normal = Vector3.up } }, collider = ground };
 
             Action[] steps =
             {
@@ -79,7 +80,7 @@ namespace Example.Scenes
                 () => heavyLoad.SetActive(true),
                 () => { joints[3].gameObject.SendMessage("OnCollisionEnter", bucketContact); arm.SetBoomInput(-1f); arm.SetArmInput(-1f); arm.SetSwingInput(0.5f); },
                 () => { EngineLoop.Step(0.02f); arm.SetBoomInput(-1f); arm.SetArmInput(1f); },
-                () => { joints[3].gameObject.SendMessage("OnCollisionExit", new Collision()); arm.SetBoomInput(-1f); },
+                () => { joints[3].gameObject.SendMessage("OnCollisionExit", new Collision { collider = ground }); arm.SetBoomInput(-1f); },
                 () => { arm.SetSwingInput(0f); arm.SetBoomInput(0f); arm.SetArmInput(0f); arm.SetBucketInput(0f); energy.sensorDeliveredEnergy = 0f; },
             };
             string[] names =
