@@ -35,7 +35,7 @@ namespace TellaDor.HUD
 
         /// <summary>
         /// Set while a Caution coroutine is flashing. Setting it false makes the loop exit after
-        /// its current 0.3 s wait.
+        /// its current 0.3 s wait, unless a new flasher stops it first.
         /// </summary>
         private bool _Caution;
 
@@ -115,6 +115,7 @@ namespace TellaDor.HUD
                 // clearing _Caution stops the running flasher.
                 if (IsAnyFailure() && !_Caution)
                 {
+                    StopCoroutine(nameof(Caution));
                     StartCoroutine(nameof(Caution));
                 }
                 else
@@ -204,12 +205,13 @@ namespace TellaDor.HUD
 
             if (_descFailures.crawlerTension != null) { SetActive(_descFailures.crawlerTension, state); }
 
-            if (_descFailures.hydraulicTempRed != null) { SetActive(_descFailures.hydraulicTempRed, _isHighHydraulicOilTemperatureFailure ); }
+            if (_descFailures.hydraulicTempRed != null) { SetActive(_descFailures.hydraulicTempRed, _isHighHydraulicOilTemperatureFailure ); SetActive(_descFailures.hydraulicTempWhite, !_isHighHydraulicOilTemperatureFailure); }
 
             // With a failure and no flasher running, flashing starts. With no failure the flasher
             // stops and the caution light is set to state, which is false after the lamp test.
             if (IsAnyFailure() && !_Caution)
             {
+                StopCoroutine(nameof(Caution));
                 StartCoroutine(nameof(Caution));
             }
             else if (!IsAnyFailure())
@@ -286,8 +288,8 @@ namespace TellaDor.HUD
         private void OnVehicleBreakdown(DataBusObject dataBusObject)
         {
 
-            // A new enumerator is made on every write. Only this one is started below, and it is
-            // started only when no flasher is running.
+            // A new enumerator is made on every write. The flasher below is started by name, only
+            // when none is flashing, after stopping one still waiting out its last 0.3 s.
             cautionCoroutine = Caution();
 
             if (dataBusObject.Value is Breakdown)
@@ -393,7 +395,8 @@ namespace TellaDor.HUD
                 // the on-and-no-failure case is left unchanged.
                 if (IsAnyFailure() && !_Caution && _keyState != -1)
                 {
-                    StartCoroutine(cautionCoroutine);
+                    StopCoroutine(nameof(Caution));
+                    StartCoroutine(nameof(Caution));
                 }
                 else if (!IsAnyFailure())
                 {
