@@ -179,7 +179,12 @@ namespace Tests
             AssertSameHeights(0);
             Assert.False(_instructor.Terrains[0].enableErosion);
 
-            Play(2.6f, 1f);
+            // Once the history has gone, tile-modified subscribers still get each change's vertices.
+            Play(0.6f, 1f);
+            int tileVertices = 0;
+            _sim.Service.TileModifiedTerrain += (o, e) => tileVertices += e.VertexesCompressed.Length;
+            Play(2f, 1f);
+            Assert.True(tileVertices > 0);
             Assert.True(Height(_instructor, 0, 8, 12) < 0.24f, "the later cut reached the instructor");
             AssertSameHeights(0);
         }

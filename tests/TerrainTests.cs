@@ -156,6 +156,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Merge_UnregisteredTerrainTakesNothing()
+        {
+            Build();
+            Start();
+            _manager.UnregisterTerrain(_terrain);
+            float before = TargetSum();
+            _terrain.CreateParticleColumn(_manager._pendingParticlesData, 8, 8, 0.25f, false);
+            Frames(3);
+
+            Assert.Equal(before, TargetSum(), 4);
+            Assert.Equal(1, _emitter.ActiveParticles);
+        }
+
+        [Fact]
         public void Interpolation_MovesHeightTowardTheTargetAtInterpolationSpeed()
         {
             Build();
@@ -206,6 +220,11 @@ namespace Tests
             // Pressing on squeezes out at most the voids: half of the 1 m column.
             for (int i = 0; i < 300; i++) _terrain.SendMessage("OnCollisionStay", collision);
             Assert.InRange(Height(8, 8), 0.5f, 0.9f);
+
+            // A roller touching 121 samples in one call presses every one of them.
+            collision.contacts = Enumerable.Range(0, 121).Select(i => new ContactPoint { point = new Vector3(0.5f + i % 11 * 0.25f, 1, 0.5f + i / 11 * 0.25f), normal = Vector3.down }).ToArray();
+            _terrain.SendMessage("OnCollisionStay", collision);
+            Assert.True(Height(2, 2) < 0.999f && Height(12, 12) < 0.999f);
         }
 
         [Fact]
@@ -310,10 +329,12 @@ namespace Tests
         }
 
         [Fact]
-        public void TargetOffset_ReturnsTheOffsetApplied_EvenWhileInterpolating()
+        public void Offsets_ReturnTheOffsetApplied_EvenWhileInterpolatingOrAtTheTop()
         {
             Build();
             Start();
+            _terrain.SetHeight(9, 9, 1f);
+            Assert.Equal(0f, _terrain.SetHeightOffset(9, 9, 0.1f));
             Assert.Equal(0.1f, _terrain.SetTargetHeightOffset(8, 8, 0.1f), 5);
             Assert.Equal(0.1f, _terrain.SetTargetHeightOffset(8, 8, 0.1f), 5);
             Assert.Equal(0.55f, _terrain.SetTargetHeightOffset(8, 8, 0.9f), 5);
@@ -374,10 +395,12 @@ namespace Tests
             Assert.Equal((2f, 2f), (first.x, first.z));
             Assert.Equal(0.7f + 0.125f * Mathf.Sqrt(1 + 1.2f * 1.2f), first.y, 4);
             Assert.Equal(0.2f, _terrain.GetAccumulatedCutPercentage(8, 8), 3);
-            Assert.Equal(Area * 0.3f, pending[0].volume, 5);
+            // The particle holds its own 0.25 m; the 0.05 m carried on is not in it.
+            Assert.Equal(Area * 0.25f, pending[0].volume, 5);
 
             _terrain.Cut(pending, 8, 8, 0.5f, false);
             Assert.Equal(2, pending.Count);
+            Assert.Equal(Area * 0.25f, pending[1].volume, 5);
             Assert.Equal(0f, _terrain.GetAccumulatedCutPercentage(8, 8), 3);
         }
     }

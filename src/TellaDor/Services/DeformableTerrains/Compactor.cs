@@ -45,10 +45,10 @@ public class Compactor
       }
     }
 
-    // The dirty list has a fixed size of 100 entries. Each contact can mark up to four samples,
-    // and every sample is added at most once per OnContact.
-    _bucketingListOfDirtySamples = new Vector2[100];
-    for (int x = 0; x < 100; ++x)
+    // The dirty list has one entry per sample. Each contact can mark up to four samples, and every
+    // sample is added at most once per OnContact.
+    _bucketingListOfDirtySamples = new Vector2[_nSamplesX * _nSamplesZ];
+    for (int x = 0; x < _bucketingListOfDirtySamples.Length; ++x)
     {
       _bucketingListOfDirtySamples[x] = Vector2.zero;
     }

@@ -379,7 +379,7 @@ namespace TellaDor.Services.DeformableTerrains
 		/// </summary>
 		void DrawDiscreteMesh()
 		{
-			Vector3 boxSize = new Vector3(_terrain.SampleSizeX, representationHeight, _terrain.SampleSizeZ);
+			Vector3 boxSize = new Vector3(_terrain.SampleSizeX - representationWidthOffset, representationHeight, _terrain.SampleSizeZ - representationWidthOffset);
 			for (int i = 0; i < _terrain.NumSamplesX; i++)
 			{
 				for (int j = 0; j < _terrain.NumSamplesZ; j++)

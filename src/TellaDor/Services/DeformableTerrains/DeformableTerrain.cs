@@ -621,7 +621,8 @@ namespace TellaDor.Services.DeformableTerrains
 
       // The return value is the offset that was actually applied, after clamping to 0 to 1 and the
       // raycast limit, not the offset that was asked for.
-      heightOffset = (SetHeight_Internal(sampleX, sampleZ, currentHeight + heightOffset) - currentHeight);
+      SetHeight_Internal(sampleX, sampleZ, currentHeight + heightOffset);
+      heightOffset = GetHeight(sampleX, sampleZ) - currentHeight;
       if (!normalizedValue)
       {
         return heightOffset * (_maxSizeY);
@@ -1094,7 +1095,7 @@ namespace TellaDor.Services.DeformableTerrains
         _eroder.ErodeTerrain(_needErosionSamples);
         ClearNeedErosionSamples();
       }
-      _erosionTimeCounter += Time.fixedDeltaTime;
+      _erosionTimeCounter += Time.deltaTime;
     }
 
     /// <summary>

@@ -127,6 +127,7 @@ namespace TellaDor.Services.DeformableTerrains
         public void FinalizeInScene()
         {
             NetDispose();
+            StopCoroutine(nameof(SendParticlesData));
             if (sceneryCargoManager.IsNotNull())
                 this.sceneryCargoManager.Dispose();
         }
@@ -286,9 +287,10 @@ namespace TellaDor.Services.DeformableTerrains
         }
         private void InitialStatusRequested(UnityEngine.Networking.NetworkMessage netmsg)
         {
-            // Each initial-status request starts another endless particle-sending loop.
+            // Each initial-status request restarts the one endless particle-sending loop.
             StartCoroutine(SendMeshesStatus(netmsg));
-            StartCoroutine(SendParticlesData());
+            StopCoroutine(nameof(SendParticlesData));
+            StartCoroutine(nameof(SendParticlesData));
         }
 
         /// <summary>
@@ -315,9 +317,9 @@ namespace TellaDor.Services.DeformableTerrains
             netService.ClientSendMessageToServer(NetMessageType.DEFORMABLEMESH_TILEMODIFIED, new DeformableTerrainStatusNetMessage { Data = GetDeformableTerrainStatus(true) });
         }
         /// <summary>
-        /// Vertices must be added to the pending list before either notification. Both
-        /// notifications read and clear that same list, so only the first one in this order carries
-        /// the new vertices.
+        /// Vertices must be added to the pending list before either notification. The net
+        /// notification only reads that list; the tile-modified one then folds it into the history
+        /// and clears it, so both carry the new vertices.
         /// </summary>
         private void OnTerrainModified(DeformableTerrain.ModifiedTerrainData data)
         {
@@ -330,7 +332,7 @@ namespace TellaDor.Services.DeformableTerrains
         {
             DeformableTerrainStatusNetMessage networkMessage = new DeformableTerrainStatusNetMessage();
             DeformableTerrainStatusData d = new DeformableTerrainStatusData();
-            d = GetDeformableTerrainStatus();
+            d.VertexesCompressed = GetCompressedData(modifiedVertices);
             if (d != null)
             {
                 networkMessage.Data = d;

@@ -92,7 +92,7 @@ public class Eroder
           continue;
         }
 
-        partialMaterialToErode = GetVolumeToErodeBetweenSamples(heightCenter, i, j);
+        partialMaterialToErode = GetVolumeToErodeBetweenSamples(heightCenter, i, j, i != sampleX && j != sampleZ);
         if (partialMaterialToErode <= 0)
         {
           continue;
@@ -120,7 +120,7 @@ public class Eroder
     _terrain.SetTargetHeightOffset(sampleX, sampleZ, height);
   }
 
-  private float GetVolumeToErodeBetweenSamples(float currentHeight, int x, int z)
+  private float GetVolumeToErodeBetweenSamples(float currentHeight, int x, int z, bool isDiagonal)
   {
     float heightDifference = currentHeight - _terrain.GetHeight(x, z);
 
@@ -129,8 +129,8 @@ public class Eroder
       return 0f;
     }
 
-    // The slope uses SampleSizeX as the run for every neighbour, diagonals included.
-    float slope = Mathf.Rad2Deg * Mathf.Atan(heightDifference * _terrain.MaxSizeY / _terrain.SampleSizeX);
+    // The run is SampleSizeX, or its diagonal for a diagonal neighbour.
+    float slope = Mathf.Rad2Deg * Mathf.Atan(heightDifference * _terrain.MaxSizeY / (_terrain.SampleSizeX * (isDiagonal ? Mathf.Sqrt(2f) : 1f)));
 
     if (slope <= _slopeThreshold)
     {

@@ -89,7 +89,7 @@ public class Manager : MonoBehaviour
 
   private int lastContactId = -1;
 
-  private float _maxCommonParticleRadius;
+  private float _maxCommonParticleRadius = float.MaxValue;
 
   // Particles //
   private int _currentParticle = -1;
@@ -198,7 +198,7 @@ public class Manager : MonoBehaviour
 
       // Keeps only the closest contact per particle; _contacts starts at float.MaxValue after
       // ClearContactInfo, so the first contact always passes.
-      if (Mathf.Abs(contactsArray[i].distance) >= _contacts[particleIndex].distance)
+      if (Mathf.Abs(contactsArray[i].distance) >= Mathf.Abs(_contacts[particleIndex].distance))
       {
         continue;
       }
@@ -220,6 +220,12 @@ public class Manager : MonoBehaviour
             break;
           }
         }
+      }
+
+      // A terrain collider that is not registered with this manager is skipped.
+      if (terrainContactData == null)
+      {
+        continue;
       }
 
       // Check whether _contacts[particleIndex] is empty or not to add or not the number to counter
@@ -586,8 +592,7 @@ public class Manager : MonoBehaviour
 
     if (_deformableTerrains.Count > 1)
     {
-      // _maxCommonParticleRadius starts at 0 and is then reduced with Min, so this comparison is
-      // against 0 for the second terrain onward.
+      // _maxCommonParticleRadius holds the smallest radius of the terrains registered before.
       if (!Mathf.Approximately(terrain.ParticleRadius, _maxCommonParticleRadius))
       {
         Debug.LogWarning("Particle Radius is different for each deformable terrain associated with the same Solver. This will give differences of mass calculation until this is fixed.");
@@ -630,7 +635,9 @@ public class Manager : MonoBehaviour
     if (terrainContact != null)
     {
       _terrainAndContactsDB.Remove(terrainContact);
+      lastTerrainData = null;
     }
+    terrain.OnParticleMerged -= OnTerrainParticleMerged;
     
     OnTerrainUnloaded?.Invoke(terrain.Id);
     

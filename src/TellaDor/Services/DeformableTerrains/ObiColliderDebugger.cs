@@ -55,7 +55,7 @@ namespace TellaDor.Services.DeformableTerrains
                 Component c;
                 ObiColliderBase.idToCollider.TryGetValue(colliderIndex, out c);
                 Collider col = c as Collider;
-                if (col.isTrigger)
+                if (col == null || col.isTrigger)
                 {
                     continue;
                 }

@@ -86,9 +86,9 @@ namespace TellaDor.Services.DeformableTerrains
                 // Distribution points are relative to the emitter, so the emitter position is
                 // subtracted after building the world position.
                 particlePosition -= _obiEmitter.transform.position;
-                // The whole column's volume, including the carried fraction, is shared evenly
-                // among the spawned particles, so each particle may hold more than its own sphere.
-                float volume = _terrain.SampleSizeX * _terrain.SampleSizeZ * height / nParticles;
+                // Each spawned particle holds one diameter of the column. The fraction carried to the
+                // next call and the particles already below are not in its volume.
+                float volume = _terrain.SampleSizeX * _terrain.SampleSizeZ * _particleDiameter;
 
                 for (int i = 0; i < nParticles; i++)
                 {
