@@ -77,13 +77,19 @@ namespace Tests
             object controller = System.Activator.CreateInstance(typeof(Vehicle).Assembly.GetType("VehicleDynamics." + type));
             Start(true, controller);
             var ignition = (IIgnitionController)controller;
+            var keys = new System.Collections.Generic.List<IgnitionState>();
+            ignition.OnKeyStatusChange += keys.Add;
             ignition.SetKeyStatus(IgnitionState.Drive);
             Run(true, 1000f);
             ignition.SetBlocked("a", true);
             Assert.Equal(appliedWhileWorking, ignition.IsBlocked);
 
-            // Stopped engine: every blocker counts until the last one goes.
+            // Stopped engine: the next key change applies the block; every blocker counts until
+            // the last one goes.
             Run(false, 0f);
+            ignition.SetKeyStatus(IgnitionState.Off);
+            Assert.True(ignition.IsBlocked);
+            Assert.True(engine.fuelBlocked);
             ignition.SetBlocked("b", true);
             ignition.SetBlocked("a", false);
             Assert.True(ignition.IsBlocked);
@@ -95,6 +101,7 @@ namespace Tests
             ignition.SetBlocked("b", false);
             Assert.False(ignition.IsBlocked);
             Assert.Equal(IgnitionState.Ignite, ignition.Status);
+            Assert.Equal(new[] { IgnitionState.Drive, IgnitionState.Off, IgnitionState.Ignite }, keys);
         }
 
         [Fact]

@@ -65,6 +65,7 @@ namespace VehicleDynamics {
                     }
                 }
                 SetBus(Status);
+                OnKeyStatusChange?.Invoke(KeyStatus);
             }
         }
 

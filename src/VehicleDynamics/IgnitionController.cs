@@ -39,11 +39,9 @@ namespace VehicleDynamics {
                 }
             }
             bool b = blockersList.Count > 0;
-            // A change in blocked state is ignored while the engine is working, and it is not
-            // applied later when the engine stops; it waits for the next SetBlocked call.
+            // A change in blocked state is deferred while the engine is working; the next key
+            // change with the engine stopped applies it.
             if (IsBlocked != b && !engine.IsWorking()) {
-                // IsBlocked is updated only here, so a blocker added while the engine runs is not
-                // reflected until another SetBlocked call.
                 IsBlocked = blockersList.Count > 0;
                 OnStatusChange();
             }
@@ -52,7 +50,11 @@ namespace VehicleDynamics {
         public void SetKeyStatus(IgnitionState newStatus) {
             if (newStatus != KeyStatus) {
                 KeyStatus = newStatus;
+                if (!engine.IsWorking()) {
+                    IsBlocked = blockersList.Count > 0;
+                }
                 OnStatusChange();
+                OnKeyStatusChange?.Invoke(KeyStatus);
             }
         }
 

@@ -44,7 +44,8 @@ namespace VehicleDynamics {
                 }
             }
             bool b = blockersList.Count > 0;
-            // A change in blocked state is ignored while the engine is working.
+            // A change in blocked state is deferred while the engine is working; the next key
+            // change with the engine stopped applies it.
             if (IsBlocked != b && !engine.IsWorking()) {
                 IsBlocked = blockersList.Count > 0;
                 OnStatusChange();
@@ -54,7 +55,11 @@ namespace VehicleDynamics {
         public void SetKeyStatus(IgnitionState newStatus) {
             if (newStatus != KeyStatus) {
                 KeyStatus = newStatus;
+                if (!engine.IsWorking()) {
+                    IsBlocked = blockersList.Count > 0;
+                }
                 OnStatusChange();
+                OnKeyStatusChange?.Invoke(KeyStatus);
             }
         }
 
