@@ -250,7 +250,7 @@ namespace Tests
         [Theory]
         [InlineData(ExcavatorSettings.IgnitionLockType.LockHydraulics)]
         [InlineData(ExcavatorSettings.IgnitionLockType.NoIgnition)]
-        public void IgnitionFailure_UnlockedHydraulicsByLockType_AcceleratorCaps_NothingWhileRunning(ExcavatorSettings.IgnitionLockType lockType)
+        public void IgnitionFailure_UnlockedHydraulicsByLockType_AcceleratorCaps_OnlyClearedWhileRunning(ExcavatorSettings.IgnitionLockType lockType)
         {
             var settings = Settings<ExcavatorBackhoeSettings>(s => s.ignitionLockType = lockType);
             var backhoe = new ExcavatorBackhoe(settings);
@@ -272,14 +272,18 @@ namespace Tests
             Assert.Equal(0.6f, rpm.GetAccelerator());
 
             Run(true);
-            failure.SetIgnitionFailure(ExcavatorIgnitionFailure.Cause.UnlockedHydraulics, false);
-            failure.SetIgnitionFailure(ExcavatorIgnitionFailure.Cause.EnabledAccelerator, false);
+            failure.SetIgnitionFailure(ExcavatorIgnitionFailure.Cause.EnabledAutoIdle, true);
             rpm.SetAccelerator(1f);
             Assert.Equal(0.6f, rpm.GetAccelerator());
             tracks.SetLeftTrackInput(1f);
-            backhoe.SetArmInput(1f);
             Assert.Equal(locksHydraulics ? 0f : 1f, Hydraulic.leftTrackInput);
-            Assert.Equal(locksHydraulics ? 0f : 1f, control.armInput);
+            failure.SetIgnitionFailure(ExcavatorIgnitionFailure.Cause.UnlockedHydraulics, false);
+            failure.SetIgnitionFailure(ExcavatorIgnitionFailure.Cause.EnabledAccelerator, false);
+            rpm.SetAccelerator(1f);
+            Assert.Equal(1f, rpm.GetAccelerator());
+            tracks.SetLeftTrackInput(1f);
+            backhoe.SetArmInput(1f);
+            Assert.Equal((1f, 1f), (Hydraulic.leftTrackInput, control.armInput));
         }
 
         [Fact]
@@ -338,10 +342,9 @@ namespace Tests
             Start<VPVehicleController>(typeof(RabbitTurtleControl));
             IRabbitTurtleControl wheeled = go.GetComponent<RabbitTurtleControl>();
             var controller = (VPVehicleController)machine;
-            wheeled.SetMode(RabbitTurtleControl.Mode.Rabbit);
-            Assert.Equal(RabbitTurtleControl.Mode.Turtle, wheeled.CurrentMode);
+            wheeled.SetMode(RabbitTurtleControl.Mode.Turtle);
+            Assert.Equal(RabbitTurtleControl.Mode.Rabbit, wheeled.CurrentMode);
             Run(true);
-            wheeled.SetMode(RabbitTurtleControl.Mode.Rabbit);
             wheeled.SetMode(RabbitTurtleControl.Mode.Turtle);
             Assert.True(controller.speedControl.speedLimiter);
             Assert.Equal(25f / 3.6f, controller.speedControl.speedLimit, 4);

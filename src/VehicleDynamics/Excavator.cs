@@ -371,7 +371,8 @@ public partial class Excavator
 
 
         // A move is blocked when any local axis of the contact vector has the same sign as the
-        // requested direction on that axis.
+        // requested direction on that axis; a side move (the swing, which turns about y) takes the
+        // sign of z too, since a contact behind the pivot moves the other way.
         if (vectorToRight.x * vectorToRight.z * _direction.x > 0)
         {
             return true;

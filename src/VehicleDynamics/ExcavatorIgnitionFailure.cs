@@ -46,7 +46,8 @@ public class ExcavatorIgnitionFailure : IExcavatorIgnitionFailure, IVehicleRelia
     /// <param name="accelValue">If the failure is <see cref="Cause.EnabledAccelerator"/> this value should supply the max acceleration value</param>
     public void SetIgnitionFailure(Cause cause, bool enable, float accelValue = 0f)
     {
-        if (engine.IsWorking())
+        // A failure arises only at a start; once running it can still be cleared.
+        if (enable && engine.IsWorking())
         {
             return;
         }

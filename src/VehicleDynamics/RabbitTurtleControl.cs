@@ -11,7 +11,7 @@ namespace VehicleDynamics
         public enum Mode { Turtle, Rabbit }
         VehiclePhysics.VPVehicleController vehicleController;
         public float turtleSpeedInKmH = 25f;
-        public Mode CurrentMode { get; private set; }
+        public Mode CurrentMode { get; private set; } = Mode.Rabbit;
 
         public void SetVehiclePhysics(VehiclePhysics.VehicleBase vehiclebase)
         {
