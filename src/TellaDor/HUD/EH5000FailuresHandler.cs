@@ -41,10 +41,6 @@ namespace TellaDor.HUD
 
         private bool _isInitialAnimation;
 
-        /// <summary>
-        /// Holds a fresh Caution enumerator, built on every breakdown write.
-        /// </summary>
-        private IEnumerator cautionCoroutine;
         private bool _cautionCoroutineRunning;
 
         /// <summary>
@@ -287,11 +283,6 @@ namespace TellaDor.HUD
 
         private void OnVehicleBreakdown(DataBusObject dataBusObject)
         {
-
-            // A new enumerator is made on every write. The flasher below is started by name, only
-            // when none is flashing, after stopping one still waiting out its last 0.3 s.
-            cautionCoroutine = Caution();
-
             if (dataBusObject.Value is Breakdown)
             {
 
@@ -391,8 +382,9 @@ namespace TellaDor.HUD
                     }
                 }
 
-                // Flashing starts only with the key on. When failures clear, flashing stops, but
-                // the on-and-no-failure case is left unchanged.
+                // Flashing starts only with the key on, after stopping a flasher still waiting out
+                // its last 0.3 s. When failures clear, flashing stops, but the on-and-no-failure
+                // case is left unchanged.
                 if (IsAnyFailure() && !_Caution && _keyState != -1)
                 {
                     StopCoroutine(nameof(Caution));
