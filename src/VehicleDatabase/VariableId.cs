@@ -1,5 +1,3 @@
-using VehicleDatabase;
-
 namespace VehicleDatabase
 {
     /// <summary>
