@@ -46,7 +46,7 @@ namespace MojoSharp.Parseator
         /// consuming input, and End fails on what is left unread instead of silently stopping.
         /// </summary>
         public virtual Parser<IEnumerable<Syntax.Syntax>> EntryPoint => Sprache.Parse.XMany(Sprache.Parse.Or<Syntax.Syntax>(this.Block, this.If))
-            .Select(script => script).End();
+            .End();
 
         /// <summary>
         /// Alternatives are tried in nesting order: class method, binary, unary, literal, global
