@@ -18,10 +18,10 @@ namespace TellaDor.PlayMaker.Actions
         /// </summary>
         public override void ExecuteContextOperation()
         {
-            HUDExerciseConfirmScreenData tmpExerciseStatics = ScriptableObject.CreateInstance<HUDExerciseConfirmScreenData>();
-            tmpExerciseStatics.ExerciseConfiguration = ContextService.CurrentExerciseConfiguration;
-            tmpExerciseStatics.Params = ContextService.OriginalExerciseParameteres;
-            ScreenDataContainer.Value = tmpExerciseStatics;
+            HUDExerciseConfirmScreenData screenData = ScriptableObject.CreateInstance<HUDExerciseConfirmScreenData>();
+            screenData.ExerciseConfiguration = ContextService.CurrentExerciseConfiguration;
+            screenData.Params = ContextService.OriginalExerciseParameteres;
+            ScreenDataContainer.Value = screenData;
             Finish();
         }
     }

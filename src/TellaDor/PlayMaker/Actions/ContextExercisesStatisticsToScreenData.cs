@@ -17,9 +17,9 @@ namespace TellaDor.PlayMaker.Actions
         /// </summary>
         public override void ExecuteContextOperation()
         {
-            HUDExcerciseStatisticsScreenData tmpExerciseStatistics = ScriptableObject.CreateInstance<HUDExcerciseStatisticsScreenData>();
-            tmpExerciseStatistics.Stats = ContextService.CurrentExerciseStatistics;
-            ScreenDataContainer.Value = tmpExerciseStatistics;
+            HUDExcerciseStatisticsScreenData screenData = ScriptableObject.CreateInstance<HUDExcerciseStatisticsScreenData>();
+            screenData.Stats = ContextService.CurrentExerciseStatistics;
+            ScreenDataContainer.Value = screenData;
             Finish();
         }
     }
