@@ -38,7 +38,7 @@ namespace TellaDor.HUD
 
             base.InitializeComponent(screen, descriptor);
 
-            _isSpeedSetActive = (new DataBusObject(DataBusKey.IsSpeedSetActive, GetValue(DataBusKey.IsSpeedSetActive, false)).Value) as bool? ?? false;
+            _isSpeedSetActive = GetValue(DataBusKey.IsSpeedSetActive, false);
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace TellaDor.HUD
             _descGrillDry = GetComponent<HDES_EH5000_GrillDry>();
             base.InitializeComponent(screen, descriptor);
 
-            _isGrillDrying = (bool)(new DataBusObject(DataBusKey.GrillsDrying, GetValue<bool>(DataBusKey.GrillsDrying, false))).Value;
+            _isGrillDrying = GetValue(DataBusKey.GrillsDrying, false);
             ForceDisplayIndicators(false);
         }
 
