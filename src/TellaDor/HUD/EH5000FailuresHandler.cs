@@ -401,7 +401,7 @@ namespace TellaDor.HUD
         /// Returns true only if the key exists and holds true. A missing key counts as false, and a
         /// non-bool value would throw on the cast.
         /// </summary>
-        private bool TryRead(DataBusKey id)
+        private bool ReadFlag(DataBusKey id)
         {
             return (databus.TryRead(id, out DataBusObject obj) && (bool)obj.Value);
         }
@@ -409,7 +409,7 @@ namespace TellaDor.HUD
         private bool IsAnyFailure()
         {
             return _isEngineFailure
-                || TryRead(DataBusKey.MotorOilPressure)
+                || ReadFlag(DataBusKey.MotorOilPressure)
                 || _isCoolingLiquidFailure
                 || _LowMotorOilPreassure
                 || _isOilTemperatureFailure
