@@ -112,7 +112,7 @@ namespace VehicleDynamics {
 
             // When bus channel 1, id 3 reads zero, the hold is dropped and both stored targets go
             // back to 10 km/h.
-            if (VPvehicle.data.Get(1, 3) == 0) {
+            if (VPvehicle.data.Get(Channel.Vehicle, 3) == 0) {
                 DisableAutoSpeed();
                 ResetSettledSpeeds();
             } else {
@@ -125,7 +125,7 @@ namespace VehicleDynamics {
                 case VPDieselElectricController.AutoSpeedMode.Retarder:
                     // Pedal values are scaled by 10000; the retarder hold ends at 10% on channel
                     // 0, id 1, or when the vehicle has nearly stopped.
-                    if (VPvehicle.data.Get(0, 1) / 10000.0f >= 0.1f
+                    if (VPvehicle.data.Get(Channel.Input, (int)VP.Accelerator) / 10000.0f >= 0.1f
                         || VPvehicle.speed <= 0.1f) {
                         DisableAutoSpeed();
                     }
@@ -133,8 +133,8 @@ namespace VehicleDynamics {
 
                 case VPDieselElectricController.AutoSpeedMode.Cruise:
                     // The cruise hold ends when channel 0, id 4 or id 2 reaches 10%.
-                    if (VPvehicle.data.Get(0, 4) / 10000.0f >= 0.1f
-                        || VPvehicle.data.Get(0, 2) / 10000.0f >= 0.1f) {
+                    if (VPvehicle.data.Get(Channel.Input, (int)InputData.Retarder) / 10000.0f >= 0.1f
+                        || VPvehicle.data.Get(Channel.Input, (int)InputData.Brake) / 10000.0f >= 0.1f) {
                         DisableAutoSpeed();
                         return;
                     }

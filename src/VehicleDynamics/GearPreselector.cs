@@ -82,7 +82,7 @@ namespace VehicleDynamics {
         private void SetGear() {
             // Bus channel 0, id 5 is the same manual-gear slot that
             // GearboxController.SetManualGear writes.
-            vehicle.data.bus[0][5] = preselectedGear;
+            vehicle.data.bus[Channel.Input][5] = preselectedGear;
             ResetPreseletedGear();
         }
 
@@ -181,27 +181,27 @@ namespace VehicleDynamics {
         }
 
         public int GetGear() {
-            return vehicle.data.bus[1][12];
+            return vehicle.data.bus[Channel.Vehicle][12];
         }
 
         public bool IsGearboxShifting() {
-            return vehicle.data.bus[1][14] == 1;
+            return vehicle.data.bus[Channel.Vehicle][14] == 1;
         }
 
         private float GetClutch() {
-            return vehicle.data.bus[0][4] / 10000f;
+            return vehicle.data.bus[Channel.Input][4] / 10000f;
         }
 
         private bool IsAnyBrake() {
             // Pedal values are scaled by 10000, so 1000 means more than 10% applied.
-            bool isFootBrakeSet = vehicle.data.bus[0][2] > 1000;
-            bool isHandBrakeSet = vehicle.data.bus[0][3] > 1000;
+            bool isFootBrakeSet = vehicle.data.bus[Channel.Input][(int)InputData.Brake] > 1000;
+            bool isHandBrakeSet = vehicle.data.bus[Channel.Input][(int)InputData.Parking] > 1000;
             return isFootBrakeSet || isHandBrakeSet;
         }
 
         private bool IsStopped() {
             // Bus channel 1, id 0 is compared against 1 as the stopped limit.
-            return vehicle.data.bus[1][0] < 1;
+            return vehicle.data.bus[Channel.Vehicle][0] < 1;
         }
 
         private bool IsReady() {

@@ -43,13 +43,13 @@ namespace VehicleDynamics {
             // A blocked gearbox reports false, so callers can tell that the request was ignored.
             bool set = !isBlocked;
             if (set) {
-                int currentGear = GetData(1, 12);
-                bool isShifting = GetData(1, 14) == 1;
+                int currentGear = GetData(Channel.Vehicle, 12);
+                bool isShifting = GetData(Channel.Vehicle, 14) == 1;
                 // Rewriting the current gear is allowed while a shift is in progress, so a request
                 // made during a shift is resent instead of skipped.
                 set = currentGear != gear || isShifting;
                 if (set) {
-                    SetData(0, 5, gear);
+                    SetData(Channel.Input, 5, gear);
                 }
             }
             return set;
@@ -61,12 +61,12 @@ namespace VehicleDynamics {
             }
             // Only one step per call is written, so a shift of 3 acts as 1.
             shift = UnityEngine.Mathf.Clamp(shift, -1, 1);
-            SetData(0, 7, shift);
+            SetData(Channel.Input, 7, shift);
         }
 
         public void SetAutomaticMode(int mode) {
             if (!isBlocked) {
-                SetData(0, 6, mode);
+                SetData(Channel.Input, 6, mode);
             }
         }
 
@@ -75,7 +75,7 @@ namespace VehicleDynamics {
         /// </summary>
         public void ShiftAutomaticMode(int shift) {
             int count = automaticModes.Length;
-            VehiclePhysics.Gearbox.AutomaticGear currentMode = (VehiclePhysics.Gearbox.AutomaticGear) GetData(1, 13);
+            VehiclePhysics.Gearbox.AutomaticGear currentMode = (VehiclePhysics.Gearbox.AutomaticGear) GetData(Channel.Vehicle, 13);
 
             // If the current mode is not in automaticModes, nothing is written.
             for (int i = 0; i < count; ++i) {
@@ -100,7 +100,7 @@ namespace VehicleDynamics {
         }
 
         public int Gear() {
-            return GetData(1, 12);
+            return GetData(Channel.Vehicle, 12);
         }
 
         public bool IsShifting() {
@@ -112,7 +112,7 @@ namespace VehicleDynamics {
         }
 
         public GearboxAutomaticGear GetAutomaticMode() {
-            return GearboxEnumUtils.ToAutomaticGear((VehiclePhysics.Gearbox.AutomaticGear) GetData(1, 13));
+            return GearboxEnumUtils.ToAutomaticGear((VehiclePhysics.Gearbox.AutomaticGear) GetData(Channel.Vehicle, 13));
         }
 
         private int GetData(int channel, int id) {

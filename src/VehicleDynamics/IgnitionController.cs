@@ -77,7 +77,7 @@ namespace VehicleDynamics {
         }
 
         private void SetBus(IgnitionState newStatus) {
-            vehicleBase.data.Set(0, 9, (int) newStatus);
+            vehicleBase.data.Set(Channel.Input, 9, (int) newStatus);
         }
 
         public void SetVehicle(Vehicle v) {

@@ -52,7 +52,7 @@ namespace VehicleDynamics {
 
         private void SetBus(IgnitionState newStatus) {
             int value = Status2DataBus(newStatus);
-            vehicleBase.data.Set(0, 9, value);
+            vehicleBase.data.Set(Channel.Input, 9, value);
         }
 
         public int Status2DataBus(IgnitionState state) {
