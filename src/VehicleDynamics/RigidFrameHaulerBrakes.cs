@@ -107,12 +107,12 @@ namespace VehicleDynamics
         private bool AreBrakesBlocked()
         {
             var brakesSwitch = false;
-            var vehicleMoving = false;
+            var brakesCanEngage = false;
             if (LoadDumpBrake || ParkingBrake)
                 brakesSwitch = true;
             if (VPvehicle.speed < 0.1f || VPvehicle.loadDumpBrakeSwitch || VPvehicle.parkingBrakeSwitch)
-                vehicleMoving = true;
-            return brakesSwitch && !vehicleMoving;
+                brakesCanEngage = true;
+            return brakesSwitch && !brakesCanEngage;
         }
         private bool AutoBrakeEnable()
         {
