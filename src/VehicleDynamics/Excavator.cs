@@ -358,33 +358,33 @@ public partial class Excavator
             return false;
         }
 
-        var inverseRotationNormalized = Vector3.Normalize(_collisionPoint - _transform.position);
-        var collisionVectorNormalized = Vector3.Normalize(inverseRotationNormalized - _collisionNormal);
+        var directionToCollision = Vector3.Normalize(_collisionPoint - _transform.position);
+        var collisionVectorNormalized = Vector3.Normalize(directionToCollision - _collisionNormal);
 
         Debug.DrawRay(_transform.position, collisionVectorNormalized, Color.blue);
-        Debug.DrawRay(_transform.position, inverseRotationNormalized, Color.red);
+        Debug.DrawRay(_transform.position, directionToCollision, Color.red);
         Debug.DrawRay(_transform.position, -_collisionNormal, Color.yellow);
 
         // The contact vector is expressed in the joint's local frame so its signs can be compared
         // with the requested move direction.
-        Vector3 vectorToRight = _transform.InverseTransformDirection(collisionVectorNormalized);
+        Vector3 localCollisionVector = _transform.InverseTransformDirection(collisionVectorNormalized);
 
 
         // A move is blocked when any local axis of the contact vector has the same sign as the
         // requested direction on that axis; a side move (the swing, which turns about y) takes the
         // sign of z too, since a contact behind the pivot moves the other way.
-        if (vectorToRight.x * vectorToRight.z * _direction.x > 0)
+        if (localCollisionVector.x * localCollisionVector.z * _direction.x > 0)
         {
             return true;
         }
 
-        if (vectorToRight.y * _direction.y > 0)
+        if (localCollisionVector.y * _direction.y > 0)
         {
             return true;
         }
 
 
-        if (vectorToRight.z * _direction.z > 0)
+        if (localCollisionVector.z * _direction.z > 0)
         {
             return true;
         }
