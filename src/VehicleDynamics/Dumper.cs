@@ -30,8 +30,7 @@ public class Dumper : IDumper
         if (dumperControl != null)
         {
             var engine = vehicle.GetInteriorComponent<IEngine>();
-            Dumper dumper = new Dumper(dumperControl, engine);
-            return dumper;
+            return new Dumper(dumperControl, engine);
         }
         return null;
     }

@@ -106,8 +106,8 @@ namespace VehicleDynamics {
             }
 
             public State HandleEvent(Event e) {
-                if (transitions.TryGetValue(e, out var aux)) {
-                    return aux;
+                if (transitions.TryGetValue(e, out var next)) {
+                    return next;
                 }
                 return this;
             }

@@ -66,9 +66,8 @@ namespace VehicleDynamics
         /// </summary>
         public float GetForce(float speed) 
         {
-            var maxSlope = slope;
-            var snapSlope = -slope * maxSpeed;
-            var force = maxSlope * speed + snapSlope;
+            var forceAtRest = -slope * maxSpeed;
+            var force = slope * speed + forceAtRest;
             force = Mathf.Min(maxForce, force);
             return force;
         }
