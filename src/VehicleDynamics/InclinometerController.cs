@@ -8,8 +8,8 @@ namespace VehicleDynamics
     public class InclinometerController : IInclinometer, IComponent
     {
         VehiclePhysics.VehicleBase v;
-        private float maxR;
-        private float maxP;
+        private float maxRoll;
+        private float maxPitch;
         public InclinometerController(Vehicle vehicle)
         {
             v = vehicle.VehicleBase;
@@ -41,18 +41,18 @@ namespace VehicleDynamics
                 {
                     r -= 360;
                 }
-                var tempRoll = r;
-                if(tempRoll < 0)
+                var absRoll = r;
+                if(absRoll < 0)
                 {
-                    tempRoll *= -1f;
+                    absRoll *= -1f;
                 }
-                if(tempRoll > maxR)
+                if(absRoll > maxRoll)
                 {
-                    maxR = tempRoll;
+                    maxRoll = absRoll;
                 }
-                if (maxR > 180f)
+                if (maxRoll > 180f)
                 {
-                    maxR = 180f;
+                    maxRoll = 180f;
                 }
                 return -1 * r; 
             }
@@ -68,18 +68,18 @@ namespace VehicleDynamics
                     p -= 360;
                 }
 
-                var tempPitch = p;
-                if (tempPitch < 0)
+                var absPitch = p;
+                if (absPitch < 0)
                 {
-                    tempPitch *= -1f;
+                    absPitch *= -1f;
                 }
-                if (tempPitch > maxP)
+                if (absPitch > maxPitch)
                 {
-                    maxP = tempPitch;
+                    maxPitch = absPitch;
                 }
-                if (maxP > 180f)
+                if (maxPitch > 180f)
                 {
-                    maxP = 180f;
+                    maxPitch = 180f;
                 }
                 return -1 * p; 
             }
@@ -88,14 +88,14 @@ namespace VehicleDynamics
         {
             get
             {
-                return maxR;
+                return maxRoll;
             }
         }
         public float MaxPitching
         {
             get
             {
-                return maxP;
+                return maxPitch;
             }
         }
     }

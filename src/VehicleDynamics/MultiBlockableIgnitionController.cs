@@ -43,10 +43,10 @@ namespace VehicleDynamics {
                     blockersList.Remove(blocker);
                 }
             }
-            bool b = blockersList.Count > 0;
+            bool hasBlockers = blockersList.Count > 0;
             // A change in blocked state is deferred while the engine is working; the next key
             // change with the engine stopped applies it.
-            if (IsBlocked != b && !engine.IsWorking()) {
+            if (IsBlocked != hasBlockers && !engine.IsWorking()) {
                 IsBlocked = blockersList.Count > 0;
                 OnStatusChange();
             }
