@@ -8,12 +8,12 @@ namespace VehicleDynamics
     {
         public static GearboxType ToGearboxType(VehiclePhysics.Gearbox.Type type)
         {
-            return (GearboxType)(int)type;
+            return (GearboxType)type;
         }
 
         public static GearboxAutomaticGear ToAutomaticGear(VehiclePhysics.Gearbox.AutomaticGear gear)
         {
-            return (GearboxAutomaticGear)(int)gear;
+            return (GearboxAutomaticGear)gear;
         }
     }
 }
