@@ -56,8 +56,8 @@ namespace VehicleDynamics {
             }
         }
 
-        public void SetBlocked(bool b) {
-            isBlocked = b;
+        public void SetBlocked(bool blocked) {
+            isBlocked = blocked;
         }
 
         public void Update() {
@@ -141,8 +141,8 @@ namespace VehicleDynamics {
 
             // Repeated presses add up: with a pending gear of 4 from current gear 2 and a delta of
             // +1, the result is 2+1+2=5.
-            int preselectedGearValue = hasPreselectedGear ? preselectedGear - currentGear : 0;
-            int calculatedGear = currentGear + deltaGear + preselectedGearValue;
+            int preselectedGearDelta = hasPreselectedGear ? preselectedGear - currentGear : 0;
+            int calculatedGear = currentGear + deltaGear + preselectedGearDelta;
 
             // A result at or below zero is ignored and any pending request is left unchanged.
             if (calculatedGear <= 0) {

@@ -35,8 +35,8 @@ namespace VehicleDynamics {
             get; private set;
         }
 
-        public void SetBlocked(bool b) {
-            isBlocked = b;
+        public void SetBlocked(bool blocked) {
+            isBlocked = blocked;
         }
 
         public bool SetManualGear(int gear) {

@@ -6,7 +6,7 @@ namespace VehicleDynamics
 
         bool HasPreselectedGear { get; }
 
-        void SetBlocked(bool b);
+        void SetBlocked(bool blocked);
 
         void ResetPreseletedGear();
 

@@ -8,7 +8,7 @@ namespace VehicleDynamics
 
         int ReverseGearCount { get; }
 
-        void SetBlocked(bool b);
+        void SetBlocked(bool blocked);
 
         bool SetManualGear(int gear);
 
