@@ -51,8 +51,7 @@ namespace VehicleDynamics {
         }
 
         private void SetBus(IgnitionState newStatus) {
-            int value = Status2DataBus(newStatus);
-            vehicleBase.data.Set(Channel.Input, 9, value);
+            vehicleBase.data.Set(Channel.Input, 9, Status2DataBus(newStatus));
         }
 
         public int Status2DataBus(IgnitionState state) {
