@@ -1,5 +1,4 @@
 using UnityEngine;
-using Obi;
 
 namespace TellaDor.Services.DeformableTerrains
 {

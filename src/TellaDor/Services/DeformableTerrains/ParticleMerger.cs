@@ -1,7 +1,5 @@
 using Obi;
 using UnityEngine;
-using static TellaDor.Services.DeformableTerrains.MeshUtils;
-using static UnityEngine.Mathf;
 namespace TellaDor.Services.DeformableTerrains
 {
     public partial class ParticleMerger

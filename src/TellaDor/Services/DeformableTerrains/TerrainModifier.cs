@@ -1,4 +1,3 @@
-using Obi;
 using UnityEngine;
 
 namespace TellaDor.Services.DeformableTerrains
