@@ -441,10 +441,10 @@ namespace TellaDor.Services.DeformableTerrains
 
     private void ClearModifiedSamples()
     {
-      foreach (int v in _modifiedSamples)
+      foreach (int index in _modifiedSamples)
       {
         // This reverses FromTwoToOneDimensionIndex: x = index % width, z = index / width.
-        SetSampleStatus((int)(v % _numSamplesX), (int)(v / _numSamplesX), SampleStatus.Modified, false);
+        SetSampleStatus(index % _numSamplesX, index / _numSamplesX, SampleStatus.Modified, false);
       }
       _modifiedSamples.Clear();
     }
@@ -1034,7 +1034,7 @@ namespace TellaDor.Services.DeformableTerrains
 
       var main = nps.main;
       //Little variation for lifetime
-      main.startLifetime = (float)main.startLifetime.constant + UnityEngine.Random.Range(-1f, 1f);
+      main.startLifetime = main.startLifetime.constant + UnityEngine.Random.Range(-1f, 1f);
 
       nps.Play();
     }

@@ -101,9 +101,9 @@ namespace TellaDor.Services.DeformableTerrains
         void UpdateCutDirectionInfo()
         {
             _cutDirectionVector = new Vector3(
-                        ( (int)cutAxis==(int)Axis.X ? 1 : 0) * (int)(cutDirection==Direction.POSITIVE ? 1 : -1),
-                        ( (int)cutAxis==(int)Axis.Y ? 1 : 0) * (int)(cutDirection==Direction.POSITIVE ? 1 : -1),
-				(float)((int)cutAxis==(int)Axis.Z ? 1 : 0) * (int)(cutDirection==Direction.POSITIVE ? 1 : -1));
+                        ( cutAxis==Axis.X ? 1 : 0) * (cutDirection==Direction.POSITIVE ? 1 : -1),
+                        ( cutAxis==Axis.Y ? 1 : 0) * (cutDirection==Direction.POSITIVE ? 1 : -1),
+				(cutAxis==Axis.Z ? 1 : 0) * (cutDirection==Direction.POSITIVE ? 1 : -1));
 		
 			if (colliderComp == null)
 			{
