@@ -47,9 +47,9 @@ namespace TellaDor.Services.DeformableTerrains
         [Inject] private INetworkMessageService netService = null;
         [Inject] private TellaDor.SimulatorModes.ISimulatorModes simMode = null;
 
-        private NetworkMessageID networkMessageId;
-        private NetworkMessageID networkMessageId2;
-        private NetworkMessageID networkMessageId3;
+        private NetworkMessageID initialStatusMessageId;
+        private NetworkMessageID tileModifiedMessageId;
+        private NetworkMessageID particlesDataMessageId;
 
         private bool _initialrequest = false, _initialStatusSent = false;
         private List<int> modifiedVertices, backUpVertices;
@@ -228,9 +228,9 @@ namespace TellaDor.Services.DeformableTerrains
                 // there.
                 GetComponent<SceneryCargoManager>().InitializedByService(this, netService, false);
 
-                networkMessageId = netService.RegisterClientMessageHandler<DeformableTerrainStatusNetMessage>(NetMessageType.DEFORMABLEMESH_INITIALSTATUS, InitialStatusReceived);
-                networkMessageId2 = netService.RegisterClientMessageHandler<DeformableTerrainStatusNetMessage>(NetMessageType.DEFORMABLEMESH_TILEMODIFIED, TileModifiedReceived);
-                networkMessageId3 = netService.RegisterClientMessageHandler<ParticlesDataNetMessage>(NetMessageType.PARTICLES_DATA_RESPONSE, ParticlesDataReceived);
+                initialStatusMessageId = netService.RegisterClientMessageHandler<DeformableTerrainStatusNetMessage>(NetMessageType.DEFORMABLEMESH_INITIALSTATUS, InitialStatusReceived);
+                tileModifiedMessageId = netService.RegisterClientMessageHandler<DeformableTerrainStatusNetMessage>(NetMessageType.DEFORMABLEMESH_TILEMODIFIED, TileModifiedReceived);
+                particlesDataMessageId = netService.RegisterClientMessageHandler<ParticlesDataNetMessage>(NetMessageType.PARTICLES_DATA_RESPONSE, ParticlesDataReceived);
 
                 _terrainManager.OnTerrainLoaded += OnTerrainRegisteredClient;
             }
@@ -250,9 +250,9 @@ namespace TellaDor.Services.DeformableTerrains
 
             if (simMode.IsInstructorMode())
             {
-                netService.UnRegisterClientMessageHandler(networkMessageId);
-                netService.UnRegisterClientMessageHandler(networkMessageId2);
-                netService.UnRegisterClientMessageHandler(networkMessageId3);
+                netService.UnRegisterClientMessageHandler(initialStatusMessageId);
+                netService.UnRegisterClientMessageHandler(tileModifiedMessageId);
+                netService.UnRegisterClientMessageHandler(particlesDataMessageId);
             }
             else if (simMode.IsSimulationMode())
             {
