@@ -183,7 +183,7 @@ namespace TellaDor.Services.DeformableTerrains
 
         #region NetworkImplementation
 
-        private float stepsToFloat = 10.0f;
+        private float stepsPerSecond = 10.0f;
         public int heightPrecisionOnNet = 1000;
         const int terrainIdDataSize = 10;
 
@@ -274,7 +274,7 @@ namespace TellaDor.Services.DeformableTerrains
         {
             if (terrainId == 0)
             {
-                dataCompressor = new TransformDataCompressor(30.0f, _terrainManager.GetMaxParticles(), stepsToFloat, _terrainManager.GetParticleSize());
+                dataCompressor = new TransformDataCompressor(30.0f, _terrainManager.GetMaxParticles(), stepsPerSecond, _terrainManager.GetParticleSize());
             }
         }
         private void OnTerrainRegisteredServer(int terrainId)
@@ -404,7 +404,7 @@ namespace TellaDor.Services.DeformableTerrains
         }
 
         /// <summary>
-        /// Sends every 1/stepsToFloat seconds, which is 0.1 s with the default of 10. Frames with
+        /// Sends every 1/stepsPerSecond seconds, which is 0.1 s with the default of 10. Frames with
         /// no corrector entries are skipped.
         /// </summary>
         IEnumerator SendParticlesData()
@@ -420,7 +420,7 @@ namespace TellaDor.Services.DeformableTerrains
                     netService.ClientSendMessageToServer(NetMessageType.PARTICLES_DATA_RESPONSE, networkMessage);
                 }
 
-                yield return new WaitForSeconds(1.0f / stepsToFloat);
+                yield return new WaitForSeconds(1.0f / stepsPerSecond);
             }
         }
 
