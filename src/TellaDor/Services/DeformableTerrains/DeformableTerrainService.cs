@@ -371,12 +371,12 @@ namespace TellaDor.Services.DeformableTerrains
             modifiedVertices.Clear();
             return status;
         }
-        public ParticlesData GetParticlesData(TransformDataCompressor.RawTransformData[] _data)
+        public ParticlesData GetParticlesData(TransformDataCompressor.RawTransformData[] rawData)
         {
             TransformDataCompressor.CompressedTransformsData[] compressedData;
             TransformDataCompressor.PositionTransformDataCorrector[] corrector;
             float floatTimestamp;
-            dataCompressor.GetCompressedData(_data, out compressedData, out corrector, out floatTimestamp);
+            dataCompressor.GetCompressedData(rawData, out compressedData, out corrector, out floatTimestamp);
 
             return new ParticlesData
             {
@@ -391,16 +391,16 @@ namespace TellaDor.Services.DeformableTerrains
         private TransformDataCompressor.RawTransformData[] GetRawData()
         {
             int nParticles = _terrainManager.GetNActiveParticles();
-            TransformDataCompressor.RawTransformData[] _data = new TransformDataCompressor.RawTransformData[nParticles];
+            TransformDataCompressor.RawTransformData[] rawData = new TransformDataCompressor.RawTransformData[nParticles];
             for (int i = 0; i < nParticles; i++)
             {
                 int index = _terrainManager.GetActiveParticle(i);
-                _data[i].Id = (short)index;
-                _data[i].position = _terrainManager.GetParticlePosition(index);
-                _data[i].rotation = _terrainManager.GetParticleOrientation(index);
-                _data[i].scale = _terrainManager.GetParticleSize(index);
+                rawData[i].Id = (short)index;
+                rawData[i].position = _terrainManager.GetParticlePosition(index);
+                rawData[i].rotation = _terrainManager.GetParticleOrientation(index);
+                rawData[i].scale = _terrainManager.GetParticleSize(index);
             }
-            return _data;
+            return rawData;
         }
 
         /// <summary>
