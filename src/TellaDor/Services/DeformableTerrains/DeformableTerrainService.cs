@@ -301,8 +301,7 @@ namespace TellaDor.Services.DeformableTerrains
         private IEnumerator SendMeshesStatus(UnityEngine.Networking.NetworkMessage netmsg)
         {
             DeformableTerrainStatusNetMessage networkMessage = new DeformableTerrainStatusNetMessage();
-            DeformableTerrainStatusData d = new DeformableTerrainStatusData();
-            d = GetDeformableTerrainStatus(true);
+            DeformableTerrainStatusData d = GetDeformableTerrainStatus(true);
             if (d != null)
             {
                 networkMessage.Data = d;
@@ -498,8 +497,7 @@ namespace TellaDor.Services.DeformableTerrains
         }
         public void NotifyTileModified(int terrainId, int tileindex)
         {
-            DeformableTerrainStatusData status = new DeformableTerrainStatusData();
-            status = GetDeformableTerrainStatus();
+            DeformableTerrainStatusData status = GetDeformableTerrainStatus();
             OnTileModifiedCompressed(new TileModifiedEventArgs(status.VertexesCompressed));
         }
         /// <summary>
