@@ -1018,10 +1018,10 @@ namespace TellaDor.Services.DeformableTerrains
 
       // The cut height, terrain minus final, becomes a column of pending particles. The returned
       // value carries the leftover fraction for this sample into the next cut.
-      float newVoidRatio = _particleGenerator.CreateParticleColumn(pendingParticlesData, x, z, terrainHeight - finalHeight,
+      float accumulatedCutPercentage = _particleGenerator.CreateParticleColumn(pendingParticlesData, x, z, terrainHeight - finalHeight,
       _accumulatedCutPercentages[x, z], isNormalized);
-      //set new void ratio
-      _accumulatedCutPercentages[x, z] = newVoidRatio;
+      //set new accumulated cut percentage
+      _accumulatedCutPercentages[x, z] = accumulatedCutPercentage;
     }
 
     public void CreateDust(int sampleX, int sampleZ)
