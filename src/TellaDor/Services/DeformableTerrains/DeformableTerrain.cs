@@ -441,10 +441,10 @@ namespace TellaDor.Services.DeformableTerrains
 
     private void ClearModifiedSamples()
     {
-      foreach (int v in _modifiedSamples)
+      foreach (int index in _modifiedSamples)
       {
         // This reverses FromTwoToOneDimensionIndex: x = index % width, z = index / width.
-        SetSampleStatus((int)(v % _numSamplesX), (int)(v / _numSamplesX), SampleStatus.Modified, false);
+        SetSampleStatus(index % _numSamplesX, index / _numSamplesX, SampleStatus.Modified, false);
       }
       _modifiedSamples.Clear();
     }
@@ -1018,10 +1018,10 @@ namespace TellaDor.Services.DeformableTerrains
 
       // The cut height, terrain minus final, becomes a column of pending particles. The returned
       // value carries the leftover fraction for this sample into the next cut.
-      float newVoidRatio = _particleGenerator.CreateParticleColumn(pendingParticlesData, x, z, terrainHeight - finalHeight,
+      float accumulatedCutPercentage = _particleGenerator.CreateParticleColumn(pendingParticlesData, x, z, terrainHeight - finalHeight,
       _accumulatedCutPercentages[x, z], isNormalized);
-      //set new void ratio
-      _accumulatedCutPercentages[x, z] = newVoidRatio;
+      //set new accumulated cut percentage
+      _accumulatedCutPercentages[x, z] = accumulatedCutPercentage;
     }
 
     public void CreateDust(int sampleX, int sampleZ)
@@ -1034,7 +1034,7 @@ namespace TellaDor.Services.DeformableTerrains
 
       var main = nps.main;
       //Little variation for lifetime
-      main.startLifetime = (float)main.startLifetime.constant + UnityEngine.Random.Range(-1f, 1f);
+      main.startLifetime = main.startLifetime.constant + UnityEngine.Random.Range(-1f, 1f);
 
       nps.Play();
     }

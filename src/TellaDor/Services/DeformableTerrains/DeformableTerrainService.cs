@@ -47,9 +47,9 @@ namespace TellaDor.Services.DeformableTerrains
         [Inject] private INetworkMessageService netService = null;
         [Inject] private TellaDor.SimulatorModes.ISimulatorModes simMode = null;
 
-        private NetworkMessageID networkMessageId;
-        private NetworkMessageID networkMessageId2;
-        private NetworkMessageID networkMessageId3;
+        private NetworkMessageID initialStatusMessageId;
+        private NetworkMessageID tileModifiedMessageId;
+        private NetworkMessageID particlesDataMessageId;
 
         private bool _initialrequest = false, _initialStatusSent = false;
         private List<int> modifiedVertices, backUpVertices;
@@ -183,7 +183,7 @@ namespace TellaDor.Services.DeformableTerrains
 
         #region NetworkImplementation
 
-        private float stepsToFloat = 10.0f;
+        private float stepsPerSecond = 10.0f;
         public int heightPrecisionOnNet = 1000;
         const int terrainIdDataSize = 10;
 
@@ -228,9 +228,9 @@ namespace TellaDor.Services.DeformableTerrains
                 // there.
                 GetComponent<SceneryCargoManager>().InitializedByService(this, netService, false);
 
-                networkMessageId = netService.RegisterClientMessageHandler<DeformableTerrainStatusNetMessage>(NetMessageType.DEFORMABLEMESH_INITIALSTATUS, InitialStatusReceived);
-                networkMessageId2 = netService.RegisterClientMessageHandler<DeformableTerrainStatusNetMessage>(NetMessageType.DEFORMABLEMESH_TILEMODIFIED, TileModifiedReceived);
-                networkMessageId3 = netService.RegisterClientMessageHandler<ParticlesDataNetMessage>(NetMessageType.PARTICLES_DATA_RESPONSE, ParticlesDataReceived);
+                initialStatusMessageId = netService.RegisterClientMessageHandler<DeformableTerrainStatusNetMessage>(NetMessageType.DEFORMABLEMESH_INITIALSTATUS, InitialStatusReceived);
+                tileModifiedMessageId = netService.RegisterClientMessageHandler<DeformableTerrainStatusNetMessage>(NetMessageType.DEFORMABLEMESH_TILEMODIFIED, TileModifiedReceived);
+                particlesDataMessageId = netService.RegisterClientMessageHandler<ParticlesDataNetMessage>(NetMessageType.PARTICLES_DATA_RESPONSE, ParticlesDataReceived);
 
                 _terrainManager.OnTerrainLoaded += OnTerrainRegisteredClient;
             }
@@ -250,9 +250,9 @@ namespace TellaDor.Services.DeformableTerrains
 
             if (simMode.IsInstructorMode())
             {
-                netService.UnRegisterClientMessageHandler(networkMessageId);
-                netService.UnRegisterClientMessageHandler(networkMessageId2);
-                netService.UnRegisterClientMessageHandler(networkMessageId3);
+                netService.UnRegisterClientMessageHandler(initialStatusMessageId);
+                netService.UnRegisterClientMessageHandler(tileModifiedMessageId);
+                netService.UnRegisterClientMessageHandler(particlesDataMessageId);
             }
             else if (simMode.IsSimulationMode())
             {
@@ -274,7 +274,7 @@ namespace TellaDor.Services.DeformableTerrains
         {
             if (terrainId == 0)
             {
-                dataCompressor = new TransformDataCompressor(30.0f, _terrainManager.GetMaxParticles(), stepsToFloat, _terrainManager.GetParticleSize());
+                dataCompressor = new TransformDataCompressor(30.0f, _terrainManager.GetMaxParticles(), stepsPerSecond, _terrainManager.GetParticleSize());
             }
         }
         private void OnTerrainRegisteredServer(int terrainId)
@@ -301,8 +301,7 @@ namespace TellaDor.Services.DeformableTerrains
         private IEnumerator SendMeshesStatus(UnityEngine.Networking.NetworkMessage netmsg)
         {
             DeformableTerrainStatusNetMessage networkMessage = new DeformableTerrainStatusNetMessage();
-            DeformableTerrainStatusData d = new DeformableTerrainStatusData();
-            d = GetDeformableTerrainStatus(true);
+            DeformableTerrainStatusData d = GetDeformableTerrainStatus(true);
             if (d != null)
             {
                 networkMessage.Data = d;
@@ -371,12 +370,12 @@ namespace TellaDor.Services.DeformableTerrains
             modifiedVertices.Clear();
             return status;
         }
-        public ParticlesData GetParticlesData(TransformDataCompressor.RawTransformData[] _data)
+        public ParticlesData GetParticlesData(TransformDataCompressor.RawTransformData[] rawData)
         {
             TransformDataCompressor.CompressedTransformsData[] compressedData;
             TransformDataCompressor.PositionTransformDataCorrector[] corrector;
             float floatTimestamp;
-            dataCompressor.GetCompressedData(_data, out compressedData, out corrector, out floatTimestamp);
+            dataCompressor.GetCompressedData(rawData, out compressedData, out corrector, out floatTimestamp);
 
             return new ParticlesData
             {
@@ -391,20 +390,20 @@ namespace TellaDor.Services.DeformableTerrains
         private TransformDataCompressor.RawTransformData[] GetRawData()
         {
             int nParticles = _terrainManager.GetNActiveParticles();
-            TransformDataCompressor.RawTransformData[] _data = new TransformDataCompressor.RawTransformData[nParticles];
+            TransformDataCompressor.RawTransformData[] rawData = new TransformDataCompressor.RawTransformData[nParticles];
             for (int i = 0; i < nParticles; i++)
             {
                 int index = _terrainManager.GetActiveParticle(i);
-                _data[i].Id = (short)index;
-                _data[i].position = _terrainManager.GetParticlePosition(index);
-                _data[i].rotation = _terrainManager.GetParticleOrientation(index);
-                _data[i].scale = _terrainManager.GetParticleSize(index);
+                rawData[i].Id = (short)index;
+                rawData[i].position = _terrainManager.GetParticlePosition(index);
+                rawData[i].rotation = _terrainManager.GetParticleOrientation(index);
+                rawData[i].scale = _terrainManager.GetParticleSize(index);
             }
-            return _data;
+            return rawData;
         }
 
         /// <summary>
-        /// Sends every 1/stepsToFloat seconds, which is 0.1 s with the default of 10. Frames with
+        /// Sends every 1/stepsPerSecond seconds, which is 0.1 s with the default of 10. Frames with
         /// no corrector entries are skipped.
         /// </summary>
         IEnumerator SendParticlesData()
@@ -420,7 +419,7 @@ namespace TellaDor.Services.DeformableTerrains
                     netService.ClientSendMessageToServer(NetMessageType.PARTICLES_DATA_RESPONSE, networkMessage);
                 }
 
-                yield return new WaitForSeconds(1.0f / stepsToFloat);
+                yield return new WaitForSeconds(1.0f / stepsPerSecond);
             }
         }
 
@@ -498,8 +497,7 @@ namespace TellaDor.Services.DeformableTerrains
         }
         public void NotifyTileModified(int terrainId, int tileindex)
         {
-            DeformableTerrainStatusData status = new DeformableTerrainStatusData();
-            status = GetDeformableTerrainStatus();
+            DeformableTerrainStatusData status = GetDeformableTerrainStatus();
             OnTileModifiedCompressed(new TileModifiedEventArgs(status.VertexesCompressed));
         }
         /// <summary>
