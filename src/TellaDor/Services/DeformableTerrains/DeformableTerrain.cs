@@ -972,7 +972,7 @@ namespace TellaDor.Services.DeformableTerrains
           //We do not want to overshoot over the target
           if (Mathf.Abs(interpolationStep) > absDiff)
           {
-            SetHeight_Internal(t.x, t.z, _targetHeights[t.x, t.z]); ;
+            SetHeight_Internal(t.x, t.z, _targetHeights[t.x, t.z]);
             SetSampleStatus(t.x, t.z, SampleStatus.Interpolating, false);
           }
           else
@@ -985,7 +985,7 @@ namespace TellaDor.Services.DeformableTerrains
         {
           // Differences within _interpolationThreshold snap straight to the target so the sample
           // does not creep forward indefinitely.
-          SetHeight_Internal(t.x, t.z, _targetHeights[t.x, t.z]); ;
+          SetHeight_Internal(t.x, t.z, _targetHeights[t.x, t.z]);
           SetSampleStatus(t.x, t.z, SampleStatus.Interpolating, false);
         }
       }
