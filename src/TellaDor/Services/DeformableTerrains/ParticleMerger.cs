@@ -57,7 +57,7 @@ namespace TellaDor.Services.DeformableTerrains
                     continue;
                 }
                 var id = contactIndices[i];
-                var actualVelocity = obiSolver.velocities[id];
+                var actualVelocity = (Vector3)obiSolver.velocities[id];
                 // Squared speed is compared, so _mergeThreshold is in squared velocity units.
                 if (Vector3.Dot(actualVelocity,actualVelocity) < _mergeThreshold)
                 {
@@ -81,7 +81,7 @@ namespace TellaDor.Services.DeformableTerrains
         /// </summary>
         void MergeParticle(ObiSolver obiSolver, int solverIndex, int actorIndex,float volume)
         {
-            var particlePos = obiSolver.positions[solverIndex];
+            var particlePos = (Vector3)obiSolver.positions[solverIndex];
           
             int nearestX = _terrain.GetNearestSampleX(particlePos.x);
             int nearestZ = _terrain.GetNearestSampleZ(particlePos.z);
