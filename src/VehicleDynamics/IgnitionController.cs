@@ -42,7 +42,7 @@ namespace VehicleDynamics {
             // A change in blocked state is deferred while the engine is working; the next key
             // change with the engine stopped applies it.
             if (IsBlocked != hasBlockers && !engine.IsWorking()) {
-                IsBlocked = blockersList.Count > 0;
+                IsBlocked = hasBlockers;
                 OnStatusChange();
             }
         }
